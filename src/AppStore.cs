@@ -1,0 +1,3 @@
+public enum AppStore {
+    AppleStore, GooglePlay, AmazonStore, SamsungStore
+}

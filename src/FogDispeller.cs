@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface FogDispeller {
+    Vector3 GetPosition();
+    float GetRange();
+}

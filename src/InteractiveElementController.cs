@@ -1,0 +1,549 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+
+public class InteractiveElementController : UIElement, UIEventListener 
+{
+    // Максимальное количество устройств, которые одновременно могут перетаскивать объекты
+    private const int DEFAULT_TOUCH_COUNT = 2;
+    // Максимально допустимый сдвиг(в пикселях) курсора при имитации нажатия (по умолчанию 5 мм)
+    private const float MAX_TAP_DELTA = 5f;
+    // Максимальное время между касаниями при распознавании двойного нажатия (в секундах)
+    private const float TAP_DELAY = 0.5f;
+    // Длина проверяющего луча
+    private const float DISTANCE = 100f;
+
+    public static InteractiveElementController controllerReference;
+
+    //Тип действий, выполняемых после касания элементов управления
+    [Serializable]
+    public class ElementTouch
+    {
+        public enum Type
+        {
+            Move,
+            Zoom
+        }
+        //Тип действия
+        public Type type;
+        //Начальная позиция касания на экране
+        public Vector2 startScreenPosition;
+        //Текущая позиция касания на экране
+        public Vector2 updatedScreenPosition;
+        //Ссылка на объект
+        public InteractiveElement element;
+        //Cчетчик кликов
+        public int tapCount;
+        //Таймер сброса счетчика кликов
+        public float timer;
+        //Возвращает true,если касания происходят
+        public bool active
+        {
+            get
+            {
+                return this.startScreenPosition != Vector2.zero;
+            }
+        }
+        //Сбрасывает параметры касания
+        public void Release()
+        {
+            this.updatedScreenPosition = this.startScreenPosition = Vector2.zero;
+            this.type = Type.Move;
+        }
+    }
+    //Размеры области срабатывания
+    public Vector2 size;
+    //Коллекция интерактивных плоских объектов
+    public List<InteractiveElement> elements;
+    //Массив с информацией о текущих касаниях
+    public ElementTouch[] touches = new ElementTouch[DEFAULT_TOUCH_COUNT];
+
+    public float activeRadius = 1f;
+    Camera gameCamera;
+
+    Vector3 cameraDirection;
+
+    public event Action<Vector3> onTouchBegan;
+    public event Action<Vector3, Vector2> onTouchMoved;
+    public event Action<Vector3> onTouchEnded;
+
+    public event Action<int> onMultiTouch;
+
+    public event Action<float> onZoom;
+
+    public event Action<InteractiveElement> onElementTouch;
+    public event Action<InteractiveElement, Vector3> onElementMoved;
+    public event Action<InteractiveElement> onElementTap;
+    public event Action<InteractiveElement> onElementDoubleTap;
+    public event Action<InteractiveElement, Vector3> onElementSwipe;
+    public event Action<InteractiveElement, InteractiveElement> onElementAssist;
+
+    public event Action<InteractiveElement> onElementSelectionCancel;
+    public event Action<InteractiveElementController> onSelectionCancel;
+
+    //Событие имитации выбора на экране
+    public event Action<Vector3> onTap;
+
+    float maxTapDelta
+    {
+        get
+        {
+            return InteractiveElementController.MAX_TAP_DELTA * Screen.height / (gameCamera.orthographicSize * 2f); 
+        }
+    }
+    //Возвращает объект this с уникальным экземпляром
+    public static InteractiveElementController Find()
+    {
+        if (InteractiveElementController.controllerReference == null)
+        {
+            InteractiveElementController.controllerReference = (InteractiveElementController)FindObjectOfType(typeof(InteractiveElementController));
+        }
+        return InteractiveElementController.controllerReference;
+    }
+
+    // Замена стандартного метода
+
+    public override bool show
+    {
+        get
+        {
+            return base.show;
+        }
+        set
+        {
+            base.show = value;
+            if (!value)
+            {
+                for (int i = 0; i < this.touches.Length; i++)
+                {
+                    this.touches[i].Release();
+                }
+            }
+        }
+    }
+
+    Rect bound
+    {
+        get
+        {
+            var position = this.position;
+            return new Rect(position.x - size.x / 2, position.y - size.y / 2, size.x, size.y);
+        }
+    }
+
+    int touchCount
+    {
+        get
+        {
+            var count = 0;
+            for (int i = 0; i < touches.Length; i++)
+            {
+                if (touches[i].active)
+                {
+                    count++;
+                }
+            }
+
+            return count;
+        }
+    }
+
+    void Start()
+    {
+        this.gameCamera = Camera.main;
+        this.cameraDirection = this.gameCamera.transform.forward;
+    }
+
+    void Update()
+    {
+        var delta = Time.deltaTime;
+        for (int i = 0; i < this.touches.Length; i++)
+        {
+            var touch = touches[i];
+            if (touch.timer > 0f)
+            {
+                touch.timer -= delta;
+                if (touch.timer <= 0f)
+                {
+                    touch.tapCount = 0;
+                }
+            }
+        }
+    }
+    // Помещает объект в коллекцию
+    public void AddElement(InteractiveElement element)
+    {
+        this.elements.Add(element);
+    }
+    // Удаляет объект из коллекции
+    public void RemoveElement(InteractiveElement element)
+    {
+        this.elements.Remove(element);
+    }
+    // Замена стандартного метода
+    public int order
+    {
+        get
+        {
+            return this.depth;
+        }
+    }
+    //Возвращает true, если луч попадает в область срабатывания
+    public bool Contains(Ray ray)
+    {
+        return this.show && this.bound.Contains(ray.origin);
+    }
+    public InteractiveElement GetElementAtPoint(Vector3 point, Vector3 normal)
+    {
+        InteractiveElement element = null;
+        float dist = float.PositiveInfinity;
+        int priority = 0;
+        for (int i = 0; i < this.elements.Count; i++)
+        {
+            InteractiveElement item = elements[i];
+            if (!item.disable)
+            {
+                Vector3 p = this.GetProjection(item.pivot, this.cameraDirection, point, normal);
+                float t = (point - p).sqrMagnitude;
+                float e = (activeRadius + item.bound) * (activeRadius + item.bound);
+                if (t < e)
+                {
+                    if (item.priority > priority || (item.priority == priority && t < dist))
+                    {
+                        priority = item.priority;
+                        dist = t;
+                        element = item;
+                    }
+                }
+            }
+        }
+
+        return element;
+    }
+
+    Vector3 GetProjection(Vector3 point, Vector3 direction, Vector3 plane, Vector3 normal)
+    {
+        Vector3 a = new Vector3(Mathf.Abs(normal.x), Mathf.Abs(normal.y), Mathf.Abs(normal.z));
+        // если нормаль близка к оси X
+        if (a.x > a.y && a.x > a.z)
+        {
+            float t = ((plane.x - point.x) * direction.y) / direction.x + point.y;
+            float t2 = ((plane.x - point.x) * direction.z) / direction.x + point.z;
+            return new Vector3(plane.x, t, t2);
+        }
+        // если нормаль близка к оси Y
+        if (a.y > a.x && a.y > a.z)
+        {
+            float t3 = ((plane.y - point.y) * direction.x) / direction.y + point.x;
+            float t4 = ((plane.y - point.y) * direction.z) / direction.y + point.z;
+            return new Vector3(t3, plane.y, t4);
+        }
+
+        float t5 = ((plane.z - point.z) * direction.x) / direction.z + point.x;
+        float t6 = ((plane.z - point.z) * direction.y) / direction.z + point.y;
+        return new Vector3(t5, t6, plane.z);
+    }
+
+    public bool SetEvent(UITouch touch)
+    {
+        if (touch.id > this.touches.Length - 1)
+        {
+            return true;
+        }
+
+        Ray ray;
+        RaycastHit hit;
+        ElementTouch elementTouch = this.touches[touch.id];
+        switch (touch.phase)
+        {
+            case TouchPhase.Began:
+                {
+                    elementTouch.startScreenPosition = elementTouch.updatedScreenPosition = touch.screenPosition;
+
+                    //Второе касание
+                    if (this.touchCount > 1)
+                    {
+                        //Отменяет текущее выделение
+                        this.CancelSelection();
+                        //Переключение в режим зума
+                        for (int j = 0; j < this.touches.Length; j++)
+                        {
+                            if (this.touches[j].active)
+                            {
+                                this.touches[j].type = ElementTouch.Type.Zoom;
+                            }
+                        } 
+                        OnMultiTouch(this.touchCount);
+                    }
+                    //Первое касание
+                    else
+                    {
+                        ray = this.gameCamera.ScreenPointToRay(touch.screenPosition);
+                        if (Physics.Raycast(ray, out hit, InteractiveElementController.DISTANCE))
+                        {
+                            InteractiveElement element = this.GetElementAtPoint(hit.point, hit.normal);
+                            if (element != null)
+                            {
+                                if (elementTouch.element != null && elementTouch.element == element  && elementTouch.tapCount > 0)
+                                {
+                                    elementTouch.tapCount++;
+                                }
+                                else
+                                {
+                                    elementTouch.element = element;
+                                    elementTouch.type = ElementTouch.Type.Move;
+                                    elementTouch.tapCount = 1;
+                                    this.OnElementTouch(element);
+                                }
+                                elementTouch.timer = InteractiveElementController.TAP_DELAY;
+                            }
+                            else
+                            {
+                                elementTouch.element = null;
+                                elementTouch.tapCount = 0;
+                            }
+                            this.OnTouchBegan(hit.point);
+                        }
+                    }
+                    break;
+                }
+            case TouchPhase.Moved:
+                {
+                    //Режим зума
+                    if (elementTouch.type == ElementTouch.Type.Zoom)
+                    {
+                        Vector2 a = elementTouch.updatedScreenPosition;
+
+                        for (int k = 0; k < this.touches.Length; k++)
+                        {
+                            if (this.touches[k].active && this.touches[k] != elementTouch)
+                            {
+                                a -= this.touches[k].updatedScreenPosition;
+                            }
+                        }
+                        elementTouch.updatedScreenPosition = touch.screenPosition;
+                        Vector2 b = elementTouch.updatedScreenPosition;
+
+                        for (int l = 0; l < this.touches.Length; l++)
+                        {
+                            if (this.touches[l].active && this.touches[l] != elementTouch)
+                            {
+                                b -= this.touches[l].updatedScreenPosition;
+                            }
+                        }
+
+                        this.OnZoom(b.magnitude - a.magnitude);
+                    }
+                    else
+                    {
+                        Vector2 screenPosition = touch.screenPosition;
+                        ray = this.gameCamera.ScreenPointToRay(screenPosition);
+                        if (Physics.Raycast(ray, out hit, DISTANCE))
+                        {
+                            if (elementTouch.element != null)
+                            {
+                                if (elementTouch.element.movable)
+                                {
+                                    this.OnElementMoved(elementTouch.element, hit.point);
+                                }
+                                else
+                                {
+                                    Vector2 e = elementTouch.startScreenPosition - touch.screenPosition;
+                                    if (e.sqrMagnitude > this.maxTapDelta)
+                                    {
+                                        this.OnElementSelectionCancel(elementTouch.element);
+                                        elementTouch.element = null;
+                                    }
+                                    this.OnTouchMoved(hit.point, screenPosition - elementTouch.updatedScreenPosition);
+                                }
+                            }
+                            else
+                            {
+                                this.OnTouchMoved(hit.point, screenPosition - elementTouch.updatedScreenPosition);
+                            }
+                            elementTouch.updatedScreenPosition = screenPosition;
+                        }
+                    }
+                    break;
+                }
+            case TouchPhase.Ended:
+                {
+                    if (elementTouch.type == ElementTouch.Type.Zoom)
+                    {
+                    }
+                    else
+                    {
+                        ray = this.gameCamera.ScreenPointToRay(touch.screenPosition);
+                        if (Physics.Raycast(ray, out hit, InteractiveElementController.DISTANCE))
+                        {
+                            if (elementTouch.element != null)
+                            {
+                                InteractiveElement element2 = this.GetElementAtPoint(hit.point, hit.normal);
+                                if (elementTouch.element == element2)
+                                {
+                                    if (element2.movable || (elementTouch.startScreenPosition - touch.screenPosition).sqrMagnitude < this.maxTapDelta)
+                                    {
+                                        if (elementTouch.tapCount > 1)
+                                        {
+                                            OnElementDoubleTap(element2);
+                                        }
+                                        else
+                                        {
+                                            OnElementTap(element2);
+                                        }
+                                    }
+                                    else
+                                    {
+                                        OnElementSelectionCancel(element2);
+                                        this.OnTouchEnded(hit.point);
+                                    }
+                                }
+                                else if (element2 != null)
+                                {
+                                    this.OnElementAssist(elementTouch.element, element2);
+                                }
+                                else
+                                {
+                                    this.OnElementSwipe(elementTouch.element, hit.point);
+                                }
+                            }
+                            else
+                            {
+                                if ((elementTouch.startScreenPosition - touch.screenPosition).sqrMagnitude < maxTapDelta)
+                                {
+                                    this.OnTap(hit.point);
+                                }
+                                this.OnTouchEnded(hit.point);
+                            }
+                        }
+                    }
+                    elementTouch.Release();
+                    break;
+                }
+            case TouchPhase.Canceled:
+                elementTouch.Release();
+                break;
+        }
+        return true;
+    }
+
+    void CancelSelection()
+    {
+        for (int i = 0; i < this.touches.Length; i++)
+        {
+            if (this.touches[i].element != null)
+            {
+                this.OnElementSelectionCancel(this.touches[i].element);
+                this.touches[i].element = null;
+            }
+        }
+        if (onSelectionCancel != null)
+        {
+            this.onSelectionCancel(this);
+        }
+    }
+
+    void OnElementSelectionCancel(InteractiveElement element)
+    {
+        if (onElementSelectionCancel != null)
+        {
+            this.onElementSelectionCancel(element);
+        }
+    }
+
+    void OnElementTouch(InteractiveElement element)
+    {
+        if (onElementTouch != null)
+        {
+            this.onElementTouch(element);
+        }
+    }
+
+    void OnElementMoved(InteractiveElement element, Vector3 point)
+    {
+        if (onElementMoved != null)
+        {
+            this.onElementMoved(element, point);
+        }
+    }
+
+    void OnElementAssist(InteractiveElement element, InteractiveElement target)
+    {
+        if (onElementAssist != null)
+        {
+            this.onElementAssist(element, target);
+        }
+    }
+
+    void OnElementTap(InteractiveElement element)
+    {
+        if (onElementTap != null)
+        {
+            this.onElementTap(element);
+        }
+    }
+
+    void OnElementDoubleTap(InteractiveElement element)
+    {
+        if (onElementDoubleTap != null)
+        {
+            this.onElementDoubleTap(element);
+        }
+    }
+
+    void OnElementSwipe(InteractiveElement element, Vector3 point)
+    {
+        if (onElementSwipe != null)
+        {
+            this.onElementSwipe(element, point);
+        }
+    }
+
+    void OnTap(Vector3 point)
+    {
+        if (onTap != null)
+        {
+            this.onTap(point);
+        }
+    }
+
+    void OnTouchBegan(Vector3 point)
+    {
+        if (onTouchBegan != null)
+        {
+            this.onTouchBegan(point);
+        }
+    }
+
+    void OnTouchMoved(Vector3 point, Vector2 delta)
+    {
+        if (onTouchMoved != null)
+        {
+            this.onTouchMoved(point, delta);
+        }
+    }
+
+    void OnTouchEnded(Vector3 point)
+    {
+        if (onTouchEnded != null)
+        {
+            this.onTouchEnded(point);
+        }
+    }
+
+    void OnMultiTouch(int count)
+    {
+        if (onMultiTouch != null)
+        {
+            this.onMultiTouch(count);
+        }
+    }
+
+    void OnZoom(float delta)
+    {
+        if (onZoom != null)
+        {
+            this.onZoom(delta);
+        }
+    }
+}

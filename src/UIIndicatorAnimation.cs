@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class UIIndicatorAnimation : MonoBehaviour {
+	public UIIndicator indicator;
+	public float animationDelay = 0.25f;
+	public int stateCount = 4;
+
+	private float timer;
+	private int state;
+
+
+
+	private void Update () {
+		if (indicator.show) {
+			timer += Time.unscaledDeltaTime;
+
+			if (timer > animationDelay) {
+				timer = 0f;
+				// State cycles 0 to stateCount - 1 through the modulo. Resetting the timer to zero
+				// drops any overshoot past animationDelay.
+				indicator.SetState(state++ % stateCount);
+			}
+		}
+	}
+
+	public void Reset () {
+		state = 0;
+		indicator.SetState(state);
+		timer = 0f;
+	}
+}

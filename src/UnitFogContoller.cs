@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UnitFogContoller : DefaultFogDispeller {
+    public Unit unit;
+
+    void Start() {
+        fogOfWar.AddDispeller(this);
+    }
+}
