@@ -291,13 +291,13 @@ public class Faction : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns the target nearest by squared distance, or null when targets is empty.
+	/// Returns the target nearest by squared distance within range, or null when none is in range.
 	/// </summary>
 	public Target FindTarget (Vector3 point, float range)
 	{
 		Target closestTarget = null;
 
-		var minSqrMagnitude = Mathf.Infinity;
+		var minSqrMagnitude = range * range;
 		
 		for (int i = 0; i < targets.Count; i++)
 		{

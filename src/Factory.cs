@@ -51,6 +51,8 @@ public class Factory : Structure
 
 	void OnOrderFinished (UnitOrder unitOrder)
 	{
+		if (unitOrder.progress == 1)
+			faction.constructor.ConstructUnit (spawnPoint.position, spawnPoint.rotation, unitOrder.platformIndex, unitOrder.weaponIndex);
 		unitOrder.onCompleted -= OnOrderFinished;
 		unitOrder.onCanceled -= OnOrderFinished;
 		unitOrder.onDisabled -= OnOrderDisabled;

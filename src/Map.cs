@@ -131,7 +131,7 @@ public class Map : MonoBehaviour
         for (int a = 0; a < keyPoints.Length; a++)
         {
             var keyPoint = keyPoints[a];
-            if (type == Target.Type.Air || keyPoint.type == KeyPoint.Type.Ground)
+            if (type == Target.Type.Air || keyPoint.type == Target.Type.Ground)
             {
                 var sqrMagnitude = (point - keyPoint.position).sqrMagnitude;
                 if (sqrMagnitude < maxRange)

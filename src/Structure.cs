@@ -146,7 +146,7 @@ public class Structure : Target
 					if (volume > 0) {
 						if (faction.Payment (volume)) {
 							repairingBalance -= volume;
-							RestoreHealth (volume / health);
+							RestoreHealth ((float)volume / price);
 							if (statusBar != null) {
 								statusBar.SetStatus (heathRate);
 							}

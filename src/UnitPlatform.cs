@@ -20,7 +20,7 @@ public class UnitPlatform : UnitComponent {
 		unit.supply = Mathf.RoundToInt(unit.weapon.supply + supply);
 		unit.health = unit.weapon.health + health;
 		unit.movement.SetType(type, jumping);
-		unit.movement.SetSpeed(speed - unit.weapon.speed);
+		unit.movement.SetSpeed(speed + unit.weapon.speed);
 		unit.center = center;
 		unit.type = type;
 

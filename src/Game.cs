@@ -1,0 +1,4 @@
+public static class Game
+{
+    public static bool debugMode;
+}

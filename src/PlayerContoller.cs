@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class PlayerContoller : MonoBehaviour {
+
+    public DynamicCamera dynamicCamera;
+
+    #region Init
+
+    public static PlayerContoller Find() {
+        return FindObjectOfType<PlayerContoller>();
+    }
+
+    #endregion
+}

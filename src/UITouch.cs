@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class UITouch {
+
+    public int id;
+    public TouchPhase phase;
+    public Vector2 screenPosition;
+
+    public UITouch(int id, TouchPhase phase, Vector2 screenPosition) {
+        this.id = id;
+        this.phase = phase;
+        this.screenPosition = screenPosition;
+    }
+}

@@ -1,0 +1,128 @@
+// Stand-in for the Unity engine: the frame loop the host and tests drive, Time, Invoke timers and SceneManager.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal const float Step = 0.02f, Tolerance = 1E-4f; // timers fire when due within the tolerance
+        static float scale = 1f;
+        public static float timeScale { get => scale; set => scale = value; }
+        public static float deltaTime => Step * scale;
+        public static float unscaledDeltaTime => Step;
+        public static float fixedDeltaTime => Step;
+        internal static double timeD, unscaledD;
+        public static float time => (float)timeD;
+        public static float unscaledTime => (float)unscaledD;
+        public static float realtimeSinceStartup => unscaledTime;
+        public static int frameCount { get; internal set; }
+
+        internal static void Reset() { scale = 1f; timeD = unscaledD = 0.0; frameCount = 0; }
+    }
+
+    public static class FrameLoop
+    {
+        internal class PendingInvoke { public MonoBehaviour target; public string method; public float time, repeat; }
+        internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
+
+        internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat) =>
+            invokes.Add(new PendingInvoke { target = target, method = method, time = Time.time + delay, repeat = repeat });
+
+        static bool Live(MonoBehaviour mb) => !mb.destroyed && mb.enabledState;
+
+        // One frame: Start, FixedUpdate, agents, Update, due Invokes, LateUpdate, pending Destroys.
+        public static void Step()
+        {
+            Time.frameCount++;
+            Time.timeD += 0.02 * Time.timeScale;
+            Time.unscaledD += 0.02;
+            Input.BeginFrame();
+
+            var list = Registry.behaviours.ToArray();
+            foreach (var mb in list)
+                if (!mb.started && Live(mb)) { mb.started = true; Messages.Send(mb, Messages.Start); }
+            if (Time.timeScale != 0f)
+                foreach (var mb in list) if (mb.started && Live(mb)) Messages.Send(mb, Messages.FixedUpdate);
+            foreach (var agent in Registry.agents.ToArray()) if (agent.isActiveAndEnabled) agent.Move(Time.deltaTime);
+            foreach (var mb in list) if (mb.started && Live(mb)) Messages.Send(mb, Messages.Update);
+            RunInvokes();
+            foreach (var mb in list) if (mb.started && Live(mb)) Messages.Send(mb, Messages.LateUpdate);
+
+            Registry.ProcessPendingDestroys();
+            Registry.Prune();
+            Input.EndFrame();
+        }
+
+        // Invokes due at this frame's scaled time, earliest first; one scheduled during this phase waits for the next frame.
+        static void RunInvokes()
+        {
+            var due = invokes.FindAll(i => i.time <= Time.time + Time.Tolerance);
+            due.Sort((a, b) => a.time.CompareTo(b.time));
+            foreach (var inv in due)
+            {
+                if (!invokes.Contains(inv)) continue;
+                if (inv.target.destroyed) { invokes.Remove(inv); continue; }
+                if (!inv.target.gameObject.activeInHierarchy) continue;
+                if (inv.repeat > 0f) inv.time += inv.repeat; else invokes.Remove(inv);
+                var m = Messages.Find(inv.target.GetType(), inv.method);
+                if (m == null) Debug.LogError("Trying to Invoke method: " + inv.target.GetType().Name + "." + inv.method + " couldn't be called.");
+                else Messages.Call(inv.target, m);
+            }
+            invokes.RemoveAll(i => i.target.destroyed);
+        }
+
+        public static void Run(float seconds)
+        {
+            int frames = (int)Math.Round(seconds / Time.Step);
+            for (int i = 0; i < frames; i++) Step();
+        }
+
+        // Forgets every object (no callbacks), timers, input; time back to 0, timeScale 1, Random seeded with 1.
+        public static void Reset()
+        {
+            Registry.Clear();
+            invokes.Clear();
+            Input.Reset();
+            Time.Reset();
+            Random.InitState(1);
+        }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public string name { get; internal set; }
+    }
+
+    public static class SceneManager
+    {
+        static readonly Dictionary<string, Action> loaders = new Dictionary<string, Action>();
+        static string active;
+
+        // The host registers the code that builds a scene under its name.
+        public static void Register(string name, Action loader) => loaders[name] = loader;
+
+        public static Scene GetActiveScene() => new Scene { name = active };
+
+        // Destroys every object, builds the scene with Awake/OnEnable held back, then wakes what was built.
+        public static void LoadScene(string name)
+        {
+            if (!loaders.TryGetValue(name, out var loader)) throw new ArgumentException("Scene '" + name + "' is not registered with SceneManager.Register.");
+            foreach (var g in Registry.gameObjects.ToArray())
+                if (!g.destroyed && g.transform.parent == null) Registry.DestroyNow(g);
+            Registry.pendingDestroys.Clear();
+            FrameLoop.invokes.Clear();
+            Registry.Prune();
+            Registry.loading = true;
+            try { loader(); }
+            finally { Registry.loading = false; }
+            active = name;
+            foreach (var g in Registry.gameObjects.ToArray())
+                foreach (var c in g.components.ToArray())
+                    if (c is MonoBehaviour mb) mb.Sync();
+        }
+    }
+}

@@ -1,0 +1,642 @@
+// Stand-in for the Unity engine: vectors, quaternions, matrices, Mathf, Rect, Bounds, Ray, Color, AnimationCurve, Random.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Mathf
+    {
+        public const float PI = (float)Math.PI;
+        public const float Infinity = float.PositiveInfinity;
+        public const float NegativeInfinity = float.NegativeInfinity;
+        public static readonly float Epsilon = float.Epsilon;
+        public const float Deg2Rad = PI / 180f;
+        public const float Rad2Deg = 180f / PI;
+
+        public static float Sin(float f) => (float)Math.Sin(f);
+        public static float Cos(float f) => (float)Math.Cos(f);
+        public static float Tan(float f) => (float)Math.Tan(f);
+        public static float Asin(float f) => (float)Math.Asin(f);
+        public static float Acos(float f) => (float)Math.Acos(f);
+        public static float Atan(float f) => (float)Math.Atan(f);
+        public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+        public static float Sqrt(float f) => (float)Math.Sqrt(f);
+        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+        public static float Exp(float f) => (float)Math.Exp(f);
+        public static float Log(float f) => (float)Math.Log(f);
+        public static float Abs(float f) => Math.Abs(f);
+        public static int Abs(int v) => Math.Abs(v);
+        public static float Min(float a, float b) => a < b ? a : b;
+        public static int Min(int a, int b) => a < b ? a : b;
+        public static float Max(float a, float b) => a > b ? a : b;
+        public static int Max(int a, int b) => a > b ? a : b;
+        public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
+        public static float Clamp01(float v) => Clamp(v, 0f, 1f);
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
+        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
+        public static float Round(float f) => (float)Math.Round(f);
+        public static int RoundToInt(float f) => (int)Math.Round(f);
+        public static float Floor(float f) => (float)Math.Floor(f);
+        public static int FloorToInt(float f) => (int)Math.Floor(f);
+        public static float Ceil(float f) => (float)Math.Ceiling(f);
+        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+        public static float Sign(float f) => f >= 0f ? 1f : -1f;
+        public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
+        public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
+        public static float MoveTowards(float current, float target, float maxDelta) =>
+            Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
+        public static bool Approximately(float a, float b) =>
+            Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
+        public static float DeltaAngle(float current, float target) { float d = Repeat(target - current, 360f); return d > 180f ? d - 360f : d; }
+    }
+
+    public struct Vector2 : IEquatable<Vector2>
+    {
+        public float x, y;
+        public Vector2(float x, float y) { this.x = x; this.y = y; }
+        public static Vector2 zero => new Vector2(0f, 0f);
+        public static Vector2 one => new Vector2(1f, 1f);
+        public static Vector2 up => new Vector2(0f, 1f);
+        public static Vector2 down => new Vector2(0f, -1f);
+        public static Vector2 left => new Vector2(-1f, 0f);
+        public static Vector2 right => new Vector2(1f, 0f);
+        public float this[int i] { get => i == 0 ? x : i == 1 ? y : throw new IndexOutOfRangeException(); set { if (i == 0) x = value; else if (i == 1) y = value; else throw new IndexOutOfRangeException(); } }
+        public float sqrMagnitude => x * x + y * y;
+        public float magnitude => Mathf.Sqrt(sqrMagnitude);
+        public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
+        public void Normalize() { float m = magnitude; if (m > 1E-05f) { x /= m; y /= m; } else { x = 0f; y = 0f; } }
+        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
+        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
+        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
+        public static Vector2 MoveTowards(Vector2 c, Vector2 t, float maxDelta) { var d = t - c; float m = d.magnitude; return m <= maxDelta || m == 0f ? t : c + d / m * maxDelta; }
+        public static float Angle(Vector2 a, Vector2 b) => Vector3.Angle(a, b);
+        public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
+        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
+        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
+        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+        public bool Equals(Vector2 o) => x.Equals(o.x) && y.Equals(o.y);
+        public override bool Equals(object o) => o is Vector2 v && Equals(v);
+        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+        public override string ToString() => $"({x:F1}, {y:F1})";
+    }
+
+    public struct Vector3 : IEquatable<Vector3>
+    {
+        public float x, y, z;
+        public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
+        public static Vector3 zero => new Vector3(0f, 0f, 0f);
+        public static Vector3 one => new Vector3(1f, 1f, 1f);
+        public static Vector3 up => new Vector3(0f, 1f, 0f);
+        public static Vector3 down => new Vector3(0f, -1f, 0f);
+        public static Vector3 forward => new Vector3(0f, 0f, 1f);
+        public static Vector3 back => new Vector3(0f, 0f, -1f);
+        public static Vector3 left => new Vector3(-1f, 0f, 0f);
+        public static Vector3 right => new Vector3(1f, 0f, 0f);
+        public float this[int i]
+        {
+            get => i == 0 ? x : i == 1 ? y : i == 2 ? z : throw new IndexOutOfRangeException();
+            set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else throw new IndexOutOfRangeException(); }
+        }
+        public float sqrMagnitude => x * x + y * y + z * z;
+        public float magnitude => Mathf.Sqrt(sqrMagnitude);
+        public Vector3 normalized { get { var v = this; v.Normalize(); return v; } }
+        public void Normalize() { float m = magnitude; if (m > 1E-05f) this = this / m; else this = zero; }
+        public void Set(float nx, float ny, float nz) { x = nx; y = ny; z = nz; }
+        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+        public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+        public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
+        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
+        public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z));
+        public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z));
+        public static Vector3 Project(Vector3 v, Vector3 n) { float d = Dot(n, n); return d < Mathf.Epsilon ? zero : n * (Dot(v, n) / d); }
+        public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
+        public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
+
+        public static float Angle(Vector3 from, Vector3 to)
+        {
+            float d = Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+            if (d < 1E-15f) return 0f;
+            return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
+        }
+
+        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
+        {
+            Vector3 d = target - current;
+            float m = d.magnitude;
+            return m <= maxDelta || m == 0f ? target : current + d / m * maxDelta;
+        }
+
+        // Spherical interpolation of direction, linear of length.
+        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float la = a.magnitude, lb = b.magnitude;
+            if (la < 1E-6f || lb < 1E-6f) return Lerp(a, b, t);
+            Vector3 na = a / la, nb = b / lb;
+            float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
+            Vector3 perp = nb - na * dot;
+            if (perp.sqrMagnitude < 1E-12f)
+            {
+                if (dot > 0f) return Lerp(a, b, t);
+                perp = Cross(na, Mathf.Abs(na.x) < 0.9f ? right : up);
+            }
+            perp.Normalize();
+            float theta = (float)Math.Acos(dot) * t;
+            return (na * Mathf.Cos(theta) + perp * Mathf.Sin(theta)) * (la + (lb - la) * t);
+        }
+
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime) =>
+            SmoothDamp(current, target, ref velocity, smoothTime, Mathf.Infinity, Time.deltaTime);
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime, float maxSpeed) =>
+            SmoothDamp(current, target, ref velocity, smoothTime, maxSpeed, Time.deltaTime);
+
+        // Critically damped spring (Game Programming Gems 4, ch. 1.10).
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime, float maxSpeed, float deltaTime)
+        {
+            smoothTime = Mathf.Max(0.0001f, smoothTime);
+            float omega = 2f / smoothTime, x = omega * deltaTime;
+            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+            Vector3 change = ClampMagnitude(current - target, maxSpeed * smoothTime);
+            Vector3 originalTo = target;
+            target = current - change;
+            Vector3 temp = (velocity + omega * change) * deltaTime;
+            velocity = (velocity - omega * temp) * exp;
+            Vector3 output = target + (change + temp) * exp;
+            if (Dot(originalTo - current, output - originalTo) > 0f)
+            {
+                output = originalTo;
+                velocity = deltaTime > 0f ? (output - originalTo) / deltaTime : zero;
+            }
+            return output;
+        }
+
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
+        public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+        public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
+        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
+        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+        public bool Equals(Vector3 o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z);
+        public override bool Equals(object o) => o is Vector3 v && Equals(v);
+        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
+        public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
+    }
+
+    public struct Quaternion : IEquatable<Quaternion>
+    {
+        public float x, y, z, w;
+        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
+
+        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+
+        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        {
+            axis.Normalize();
+            float h = angle * Mathf.Deg2Rad * 0.5f, s = Mathf.Sin(h);
+            return new Quaternion(axis.x * s, axis.y * s, axis.z * s, Mathf.Cos(h));
+        }
+
+        // Unity's order: around z, then x, then y (q = qy * qx * qz).
+        public static Quaternion Euler(float x, float y, float z) =>
+            AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+        public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
+
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                // Rotation matrix entries of this quaternion (row, column).
+                float m02 = 2f * (x * z + w * y), m12 = 2f * (y * z - w * x), m22 = 1f - 2f * (x * x + y * y);
+                float m10 = 2f * (x * y + w * z), m11 = 1f - 2f * (x * x + z * z);
+                float m00 = 1f - 2f * (y * y + z * z), m20 = 2f * (x * z - w * y);
+                float ex, ey, ez;
+                if (Mathf.Abs(m12) < 0.999999f)
+                {
+                    ex = Mathf.Asin(-m12); ey = Mathf.Atan2(m02, m22); ez = Mathf.Atan2(m10, m11);
+                }
+                else
+                {
+                    ex = m12 < 0f ? Mathf.PI / 2f : -Mathf.PI / 2f; ey = Mathf.Atan2(-m20, m00); ez = 0f;
+                }
+                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
+            }
+            set { this = Euler(value); }
+        }
+
+        static float Wrap(float a) { a %= 360f; if (a < 0f) a += 360f; return a >= 360f ? 0f : a; }
+
+        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
+
+        public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+        {
+            Vector3 f = forward.normalized;
+            if (f == Vector3.zero) return identity;
+            Vector3 r = Vector3.Cross(up, f);
+            if (r.sqrMagnitude < 1E-10f) r = Vector3.Cross(Mathf.Abs(f.y) < 0.9f ? Vector3.up : Vector3.forward, f);
+            r.Normalize();
+            Vector3 u = Vector3.Cross(f, r);
+            return FromBasis(r, u, f);
+        }
+
+        // Quaternion of the rotation matrix whose columns are r, u, f.
+        internal static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
+        {
+            float m00 = r.x, m10 = r.y, m20 = r.z, m01 = u.x, m11 = u.y, m21 = u.z, m02 = f.x, m12 = f.y, m22 = f.z;
+            float tr = m00 + m11 + m22;
+            Quaternion q;
+            if (tr > 0f)
+            {
+                float s = Mathf.Sqrt(tr + 1f) * 2f;
+                q = new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s);
+            }
+            else if (m00 > m11 && m00 > m22)
+            {
+                float s = Mathf.Sqrt(1f + m00 - m11 - m22) * 2f;
+                q = new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
+            }
+            else if (m11 > m22)
+            {
+                float s = Mathf.Sqrt(1f + m11 - m00 - m22) * 2f;
+                q = new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s);
+            }
+            else
+            {
+                float s = Mathf.Sqrt(1f + m22 - m00 - m11) * 2f;
+                q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s);
+            }
+            return Normalize(q);
+        }
+
+        public static Quaternion Normalize(Quaternion q)
+        {
+            float m = Mathf.Sqrt(Dot(q, q));
+            return m < Mathf.Epsilon ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
+        }
+        public Quaternion normalized => Normalize(this);
+
+        public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+
+        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
+        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+        {
+            if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+            return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
+        }
+
+        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float d = Dot(a, b);
+            if (d < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); d = -d; }
+            if (d > 0.9995f) return LerpUnclamped(a, b, t);
+            float th = (float)Math.Acos(d), s = Mathf.Sin(th);
+            float wa = Mathf.Sin((1f - t) * th) / s, wb = Mathf.Sin(t * th) / s;
+            return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
+        }
+
+        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegrees)
+        {
+            float angle = Angle(from, to);
+            return angle == 0f ? to : Slerp(from, to, Mathf.Min(1f, maxDegrees / angle));
+        }
+
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            float d = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
+            return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
+        }
+
+        public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
+            a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+            a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+            a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+            a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+
+        public static Vector3 operator *(Quaternion q, Vector3 v)
+        {
+            Vector3 u = new Vector3(q.x, q.y, q.z);
+            Vector3 t = 2f * Vector3.Cross(u, v);
+            return v + q.w * t + Vector3.Cross(u, t);
+        }
+
+        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
+        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
+        public bool Equals(Quaternion o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
+        public override bool Equals(object o) => o is Quaternion q && Equals(q);
+        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
+        public override string ToString() => $"({x:F1}, {y:F1}, {z:F1}, {w:F1})";
+    }
+
+    // Column-major like Unity: this[row, column] = m[row + column * 4].
+    public struct Matrix4x4
+    {
+        public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
+
+        public float this[int row, int column] { get => this[row + column * 4]; set => this[row + column * 4] = value; }
+        public float this[int i]
+        {
+            get
+            {
+                switch (i)
+                {
+                    case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
+                    case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
+                    case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
+                    case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+            set
+            {
+                switch (i)
+                {
+                    case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
+                    case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
+                    case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
+                    case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+        }
+
+        public static Matrix4x4 identity { get { var m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
+        public static Matrix4x4 zero => new Matrix4x4();
+
+        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+        {
+            Vector3 r = q * Vector3.right * s.x, u = q * Vector3.up * s.y, f = q * Vector3.forward * s.z;
+            var m = new Matrix4x4
+            {
+                m00 = r.x, m10 = r.y, m20 = r.z,
+                m01 = u.x, m11 = u.y, m21 = u.z,
+                m02 = f.x, m12 = f.y, m22 = f.z,
+                m03 = pos.x, m13 = pos.y, m23 = pos.z, m33 = 1f
+            };
+            return m;
+        }
+
+        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+        {
+            var m = new Matrix4x4();
+            for (int r = 0; r < 4; r++)
+                for (int c = 0; c < 4; c++)
+                    m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
+            return m;
+        }
+
+        public Matrix4x4 inverse => Inverse(this);
+
+        // Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero.
+        public static Matrix4x4 Inverse(Matrix4x4 m)
+        {
+            var a = new double[4, 8];
+            for (int r = 0; r < 4; r++) { for (int c = 0; c < 4; c++) a[r, c] = m[r, c]; a[r, 4 + r] = 1.0; }
+            for (int c = 0; c < 4; c++)
+            {
+                int p = c;
+                for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
+                if (Math.Abs(a[p, c]) < 1e-12) return zero;
+                if (p != c) for (int k = 0; k < 8; k++) { double t = a[c, k]; a[c, k] = a[p, k]; a[p, k] = t; }
+                double d = a[c, c];
+                for (int k = 0; k < 8; k++) a[c, k] /= d;
+                for (int r = 0; r < 4; r++)
+                {
+                    if (r == c || a[r, c] == 0.0) continue;
+                    double f = a[r, c];
+                    for (int k = 0; k < 8; k++) a[r, k] -= f * a[c, k];
+                }
+            }
+            var o = new Matrix4x4();
+            for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) o[r, c] = (float)a[r, 4 + c];
+            return o;
+        }
+
+        public Matrix4x4 transpose { get { var o = new Matrix4x4(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) o[r, c] = this[c, r]; return o; } }
+
+        public Vector3 MultiplyPoint(Vector3 p)
+        {
+            Vector3 v = MultiplyPoint3x4(p);
+            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
+            return w != 0f && w != 1f ? v / w : v;
+        }
+        public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
+            m00 * p.x + m01 * p.y + m02 * p.z + m03,
+            m10 * p.x + m11 * p.y + m12 * p.z + m13,
+            m20 * p.x + m21 * p.y + m22 * p.z + m23);
+        public Vector3 MultiplyVector(Vector3 v) => new Vector3(
+            m00 * v.x + m01 * v.y + m02 * v.z,
+            m10 * v.x + m11 * v.y + m12 * v.z,
+            m20 * v.x + m21 * v.y + m22 * v.z);
+        public Vector3 GetColumn3(int c) => new Vector3(this[0, c], this[1, c], this[2, c]);
+        public override string ToString() => $"{m00:F3}\t{m01:F3}\t{m02:F3}\t{m03:F3}\n{m10:F3}\t{m11:F3}\t{m12:F3}\t{m13:F3}\n{m20:F3}\t{m21:F3}\t{m22:F3}\t{m23:F3}\n{m30:F3}\t{m31:F3}\t{m32:F3}\t{m33:F3}";
+    }
+
+    public struct Rect
+    {
+        public float x, y, width, height;
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public float xMin => x;
+        public float yMin => y;
+        public float xMax => x + width;
+        public float yMax => y + height;
+        public Vector2 position => new Vector2(x, y);
+        public Vector2 size => new Vector2(width, height);
+        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
+        public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
+        public bool Contains(Vector3 p) => Contains(new Vector2(p.x, p.y));
+        public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
+    }
+
+    public struct Bounds
+    {
+        public Vector3 center, extents;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+        public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
+        public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
+        public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
+        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
+        public override string ToString() => $"Center: {center}, Extents: {extents}";
+    }
+
+    public struct Ray
+    {
+        Vector3 dir;
+        public Vector3 origin;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
+        public Vector3 direction { get => dir; set => dir = value.normalized; }
+        public Vector3 GetPoint(float distance) => origin + dir * distance;
+        public override string ToString() => $"Origin: {origin}, Dir: {dir}";
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point, normal;
+        public float distance;
+    }
+
+    public struct Color : IEquatable<Color>
+    {
+        public float r, g, b, a;
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+        public static Color white => new Color(1f, 1f, 1f);
+        public static Color black => new Color(0f, 0f, 0f);
+        public static Color red => new Color(1f, 0f, 0f);
+        public static Color green => new Color(0f, 1f, 0f);
+        public static Color blue => new Color(0f, 0f, 1f);
+        public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f);
+        public static Color cyan => new Color(0f, 1f, 1f);
+        public static Color magenta => new Color(1f, 0f, 1f);
+        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
+        public static Color grey => gray;
+        public static Color clear => new Color(0f, 0f, 0f, 0f);
+        public static Color Lerp(Color x, Color y, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
+        }
+        public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
+        public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
+        public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
+        public static Color operator *(Color x, float d) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
+        public static Color operator *(float d, Color x) => x * d;
+        public static Color operator /(Color x, float d) => new Color(x.r / d, x.g / d, x.b / d, x.a / d);
+        public static bool operator ==(Color x, Color y)
+        {
+            float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
+            return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
+        }
+        public static bool operator !=(Color x, Color y) => !(x == y);
+        public bool Equals(Color o) => r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
+        public override bool Equals(object o) => o is Color c && Equals(c);
+        public override int GetHashCode() => r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
+        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
+    }
+
+    public struct Keyframe
+    {
+        public float time, value, inTangent, outTangent;
+        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
+        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+    }
+
+    // Linear between keys, clamped outside them (tangents are kept but not used).
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
+        public int length => keys.Length;
+        public Keyframe this[int i] => keys[i];
+        public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
+
+        public int AddKey(float time, float value)
+        {
+            var list = new List<Keyframe>(keys) { new Keyframe(time, value) };
+            list.Sort((p, q) => p.time.CompareTo(q.time));
+            keys = list.ToArray();
+            return list.FindIndex(k => k.time == time);
+        }
+
+        public float Evaluate(float t)
+        {
+            if (keys == null || keys.Length == 0) return 0f;
+            if (t <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                if (t <= keys[i].time)
+                {
+                    Keyframe p = keys[i - 1], q = keys[i];
+                    float span = q.time - p.time;
+                    return span <= 0f ? q.value : p.value + (q.value - p.value) * (t - p.time) / span;
+                }
+            }
+            return keys[keys.Length - 1].value;
+        }
+    }
+
+    // Seedable xorshift128 generator, so runs repeat.
+    public static class Random
+    {
+        static uint s0, s1, s2, s3;
+        static Random() { InitState(1); }
+
+        public static void InitState(int seed)
+        {
+            s0 = (uint)seed;
+            s1 = s0 * 1812433253u + 1u;
+            s2 = s1 * 1812433253u + 1u;
+            s3 = s2 * 1812433253u + 1u;
+            if ((s0 | s1 | s2 | s3) == 0) s3 = 1;
+        }
+
+        public static int seed { set => InitState(value); }
+
+        static uint Next()
+        {
+            uint t = s0 ^ (s0 << 11);
+            s0 = s1; s1 = s2; s2 = s3;
+            s3 = s3 ^ (s3 >> 19) ^ t ^ (t >> 8);
+            return s3;
+        }
+
+        public static float value => (Next() & 0x7FFFFF) / (float)0x7FFFFF;
+        public static float Range(float min, float max) => min + (max - min) * value;
+        public static int Range(int min, int max) => max <= min ? min : min + (int)(Next() % (uint)(max - min));
+
+        public static Vector3 insideUnitSphere
+        {
+            get
+            {
+                while (true)
+                {
+                    var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
+                    if (v.sqrMagnitude <= 1f) return v;
+                }
+            }
+        }
+
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                while (true)
+                {
+                    var v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
+                    if (v.sqrMagnitude <= 1f) return v;
+                }
+            }
+        }
+
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                while (true)
+                {
+                    Vector3 v = insideUnitSphere;
+                    if (v.sqrMagnitude > 1E-4f) return v.normalized;
+                }
+            }
+        }
+
+        public static Quaternion rotation => Quaternion.Normalize(new Quaternion(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)));
+    }
+}

@@ -1,0 +1,59 @@
+// Stand-in for the Unity engine: audio and particle components that only keep state (nothing is heard or drawn).
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        public float length { get; private set; }
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+    }
+
+    // isPlaying is true from Play() until Stop(); PlayOneShot only counts.
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float pitch = 1f, volume = 1f;
+        public bool loop, mute, playOnAwake = true;
+        public bool isPlaying { get; private set; }
+        public int playCount, oneShotCount;
+
+        public void Play() { isPlaying = true; playCount++; }
+        public void Stop() => isPlaying = false;
+        public void Pause() => isPlaying = false;
+        public void PlayOneShot(AudioClip clip) => oneShotCount++;
+        public void PlayOneShot(AudioClip clip, float volumeScale) => oneShotCount++;
+    }
+
+    // Counts particles emitted since the last Clear(); they never die on their own.
+    public class ParticleSystem : Component
+    {
+        public struct EmitParams
+        {
+            public Vector3 position { get; set; }
+            public Vector3 velocity { get; set; }
+            public float startSize { get; set; }
+            public float startLifetime { get; set; }
+            public Color startColor { get; set; }
+            public float rotation { get; set; }
+        }
+
+        public bool isPlaying { get; private set; }
+        public bool isStopped => !isPlaying;
+        public int particleCount { get; private set; }
+        public bool loop = true, playOnAwake = true;
+        public float duration = 5f;
+
+        public void Play() => isPlaying = true;
+        public void Play(bool withChildren) => isPlaying = true;
+        public void Stop() => isPlaying = false;
+        public void Stop(bool withChildren) => isPlaying = false;
+        public void Clear() => particleCount = 0;
+        public void Clear(bool withChildren) => particleCount = 0;
+        public void Emit(int count) => particleCount += count;
+        public void Emit(EmitParams emitParams, int count) => particleCount += count;
+    }
+}

@@ -1,0 +1,94 @@
+// Stand-in for the Unity engine: Debug, Gizmos, Screen, Physics (the ground plane y = 0) and the attributes the scripts carry.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        // The host or tests set this to silence the log.
+        public static bool silent;
+
+        static void Write(string kind, object message) { if (!silent) Console.Error.WriteLine(kind + (message ?? "Null")); }
+        public static void Log(object message) => Write("", message);
+        public static void Log(object message, Object context) => Write("", message);
+        public static void LogWarning(object message) => Write("Warning: ", message);
+        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
+        public static void LogError(object message) => Write("Error: ", message);
+        public static void LogError(object message, Object context) => Write("Error: ", message);
+        public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+    }
+
+    // Editor drawing: nothing is drawn.
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1280;
+        public static int height { get; set; } = 720;
+        public static float dpi { get; set; } = 96f;
+    }
+
+    public static class Physics
+    {
+        // Hits the ground plane y = 0 when the ray reaches it within maxDistance.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = -1)
+        {
+            hitInfo = default;
+            Vector3 d = ray.direction;
+            if (Mathf.Abs(d.y) < 1E-8f) return false;
+            float t = -ray.origin.y / d.y;
+            if (t < 0f || t > maxDistance) return false;
+            hitInfo.point = ray.GetPoint(t);
+            hitInfo.point.y = 0f;
+            hitInfo.normal = Vector3.up;
+            hitInfo.distance = t;
+            return true;
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = -1) =>
+            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = -1) => Raycast(ray, out _, maxDistance, layerMask);
+    }
+
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class SpaceAttribute : Attribute { public readonly float height; public SpaceAttribute() { height = 8f; } public SpaceAttribute(float height) { this.height = height; } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) { menuItem = itemName; } }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class AddComponentMenu : Attribute { public readonly string componentMenu; public AddComponentMenu(string menuName) { componentMenu = menuName; } }
+
+    // AddComponent adds the required components first.
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+    }
+}

@@ -1,0 +1,495 @@
+// Stand-in for the Unity engine: Object, GameObject, Component, Behaviour, MonoBehaviour and their lifecycle.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int nextId;
+        int id = ++nextId;
+        string objectName = "";
+        internal bool destroyed;
+
+        public string name { get => GetName(); set => SetName(value); }
+        internal virtual string GetName() => objectName;
+        internal virtual void SetName(string value) => objectName = value;
+        public int GetInstanceID() => id;
+
+        // Unity's null: a destroyed object compares equal to null.
+        static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = IsNull(a), bn = IsNull(b);
+            return an || bn ? an && bn : ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public static implicit operator bool(Object o) => !IsNull(o);
+        public override bool Equals(object o) => ReferenceEquals(this, o) || (o == null && destroyed);
+        public override int GetHashCode() => id;
+        public override string ToString() => name + " (" + GetType().FullName + ")";
+
+        // Assets (Material, Mesh, ...) are cloned member by member.
+        internal virtual Object CloneAsset()
+        {
+            var o = (Object)MemberwiseClone();
+            o.id = ++nextId;
+            return o;
+        }
+
+        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, Vector3.zero, Quaternion.identity);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, position, rotation);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, true, position, rotation);
+        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity);
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+        {
+            Transform t = original is GameObject g ? g.transform : original is Component c ? c.transform : null;
+            return t != null && instantiateInWorldSpace
+                ? Cloner.Instantiate(original, parent, true, t.position, t.rotation)
+                : Instantiate(original, parent);
+        }
+        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
+
+        // Destroy takes effect at the end of the frame (or after t seconds of scaled time).
+        public static void Destroy(Object obj) => Destroy(obj, 0f);
+        public static void Destroy(Object obj, float t) { if (obj != null) Registry.pendingDestroys.Add((obj, Time.time + t)); }
+        public static void DestroyImmediate(Object obj) => Registry.DestroyNow(obj);
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Registry.DestroyNow(obj);
+        public static void DontDestroyOnLoad(Object target) { }
+
+        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            Object[] all = FindObjectsOfType(typeof(T));
+            var r = new T[all.Length];
+            for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
+            return r;
+        }
+        public static Object FindObjectOfType(Type type)
+        {
+            Object[] all = FindObjectsOfType(type);
+            return all.Length > 0 ? all[0] : null;
+        }
+        // Objects of active GameObjects only, in creation order.
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var r = new List<Object>();
+            if (type.IsAssignableFrom(typeof(GameObject)))
+                foreach (var g in Registry.gameObjects) if (!g.destroyed && g.activeInHierarchy) r.Add(g);
+            foreach (var c in Registry.components)
+                if (!c.destroyed && type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy) r.Add(c);
+            return r.ToArray();
+        }
+    }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeFlag = true;
+        readonly Transform tr;
+        public int layer;
+        public string tag { get; set; } = "Untagged";
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, null) { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            tr = new Transform();
+            Attach(tr);
+            Registry.gameObjects.Add(this);
+            if (components != null) foreach (var t in components) AddComponent(t);
+        }
+
+        public Transform transform => tr;
+        public GameObject gameObject => this;
+        public bool activeSelf => activeFlag;
+        public bool activeInHierarchy => !destroyed && activeFlag && (tr.parentT == null || tr.parentT.gameObject.activeInHierarchy);
+        public bool CompareTag(string t) => tag == t;
+
+        public void SetActive(bool value)
+        {
+            if (activeFlag == value) return;
+            bool was = activeInHierarchy;
+            activeFlag = value;
+            if (was != activeInHierarchy) SyncTree(this);
+        }
+
+        // Brings every behaviour of the subtree in line with its active/enabled state (Awake, OnEnable, OnDisable).
+        internal static void SyncTree(GameObject g)
+        {
+            foreach (var c in g.components.ToArray()) if (c is MonoBehaviour mb) mb.Sync();
+            foreach (var child in g.tr.children.ToArray()) SyncTree(child.gameObject);
+        }
+
+        internal void Attach(Component c)
+        {
+            c.go = this;
+            components.Add(c);
+            Registry.components.Add(c);
+            if (c is MonoBehaviour mb) Registry.behaviours.Add(mb);
+            if (c is NavMeshAgent agent) Registry.agents.Add(agent);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(Type type)
+        {
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (t != null && GetComponent(t) == null) AddComponent(t);
+            var c = (Component)Activator.CreateInstance(type, true);
+            Attach(c);
+            if (c is MonoBehaviour mb) mb.Sync();
+            return c;
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (var c in components) if (c is T t) return t;
+            return default;
+        }
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+        public T[] GetComponents<T>()
+        {
+            var r = new List<T>();
+            foreach (var c in components) if (c is T t) r.Add(t);
+            return r.ToArray();
+        }
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            var all = GetComponentsInChildren<T>(includeInactive);
+            return all.Length > 0 ? all[0] : default;
+        }
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var r = new List<T>();
+            Collect(this, includeInactive, r);
+            return r.ToArray();
+        }
+        static void Collect<T>(GameObject g, bool includeInactive, List<T> r)
+        {
+            if (!includeInactive && !g.activeInHierarchy) return;
+            foreach (var c in g.components) if (c is T t) r.Add(t);
+            foreach (var child in g.tr.children) Collect(child.gameObject, includeInactive, r);
+        }
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = tr; t != null; t = t.parentT)
+                if (t.gameObject.activeInHierarchy) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
+            return default;
+        }
+
+        public static GameObject Find(string name)
+        {
+            foreach (var g in Registry.gameObjects) if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
+            return null;
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject go;
+        public GameObject gameObject => go;
+        public Transform transform => go?.transform;
+        internal override string GetName() => go != null ? go.name : base.GetName();
+        internal override void SetName(string value) { if (go != null) go.name = value; else base.SetName(value); }
+        public string tag { get => go.tag; set => go.tag = value; }
+        public bool CompareTag(string t) => go.tag == t;
+        public T GetComponent<T>() => go.GetComponent<T>();
+        public Component GetComponent(Type type) => go.GetComponent(type);
+        public T[] GetComponents<T>() => go.GetComponents<T>();
+        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool enabledFlag = true;
+        public bool enabled
+        {
+            get => enabledFlag;
+            set { if (enabledFlag == value) return; enabledFlag = value; if (this is MonoBehaviour mb) mb.Sync(); }
+        }
+        public bool isActiveAndEnabled => !destroyed && enabledFlag && go != null && go.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool awoken, started, enabledState;
+
+        // Awake once the object is first active in hierarchy (not during a scene load), then OnEnable/OnDisable as the state changes.
+        internal void Sync()
+        {
+            if (destroyed || go == null) return;
+            bool active = go.activeInHierarchy;
+            if (active && !awoken)
+            {
+                if (Registry.loading) return;
+                awoken = true;
+                Messages.Send(this, Messages.Awake);
+                if (destroyed) return;
+                active = go.activeInHierarchy;
+            }
+            bool want = active && enabledFlag;
+            if (want == enabledState || (want && Registry.loading)) return;
+            enabledState = want;
+            Messages.Send(this, want ? Messages.OnEnable : Messages.OnDisable);
+        }
+
+        public void Invoke(string methodName, float time) => FrameLoop.AddInvoke(this, methodName, time, -1f);
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => FrameLoop.AddInvoke(this, methodName, time, repeatRate);
+        public void CancelInvoke() => FrameLoop.invokes.RemoveAll(i => i.target == this);
+        public void CancelInvoke(string methodName) => FrameLoop.invokes.RemoveAll(i => i.target == this && i.method == methodName);
+        public bool IsInvoking() => FrameLoop.invokes.Exists(i => i.target == this);
+        public bool IsInvoking(string methodName) => FrameLoop.invokes.Exists(i => i.target == this && i.method == methodName);
+        public static void print(object message) => Debug.Log(message);
+    }
+
+    // Finds message methods by name (public or private, most-derived first), cached per type.
+    internal static class Messages
+    {
+        public const int Awake = 0, OnEnable = 1, OnDisable = 2, Start = 3, FixedUpdate = 4, Update = 5, LateUpdate = 6, OnDestroy = 7;
+        static readonly string[] names = { "Awake", "OnEnable", "OnDisable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnDestroy" };
+        static readonly Dictionary<Type, MethodInfo[]> cache = new Dictionary<Type, MethodInfo[]>();
+        static readonly Dictionary<(Type, string), MethodInfo> byName = new Dictionary<(Type, string), MethodInfo>();
+
+        public static MethodInfo Find(Type type, string name)
+        {
+            if (byName.TryGetValue((type, name), out var m)) return m;
+            for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                m = t.GetMethod(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            return byName[(type, name)] = m;
+        }
+
+        public static bool Has(MonoBehaviour mb, int message) => For(mb.GetType())[message] != null;
+
+        static MethodInfo[] For(Type type)
+        {
+            if (!cache.TryGetValue(type, out var ms))
+            {
+                ms = new MethodInfo[names.Length];
+                for (int i = 0; i < names.Length; i++) ms[i] = Find(type, names[i]);
+                cache[type] = ms;
+            }
+            return ms;
+        }
+
+        public static void Send(MonoBehaviour mb, int message) => Call(mb, For(mb.GetType())[message]);
+        public static void Call(MonoBehaviour mb, MethodInfo m) => m?.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, null, null);
+    }
+
+    // Every live object, in creation order, and the pending destroys.
+    internal static class Registry
+    {
+        internal static readonly List<GameObject> gameObjects = new List<GameObject>();
+        internal static readonly List<Component> components = new List<Component>();
+        internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        internal static readonly List<NavMeshAgent> agents = new List<NavMeshAgent>();
+        internal static readonly List<(Object obj, float time)> pendingDestroys = new List<(Object, float)>();
+        internal static bool loading;
+
+        internal static void DestroyNow(Object o)
+        {
+            if (o == null) return;
+            if (o is GameObject g) { DestroyTree(g); return; }
+            if (o is Transform) { Debug.LogError("Can't destroy Transform component of '" + o.name + "'."); return; }
+            if (o is Component c)
+            {
+                if (c is MonoBehaviour mb) Shutdown(mb);
+                c.go.components.Remove(c);
+            }
+            o.destroyed = true;
+        }
+
+        static void Shutdown(MonoBehaviour mb)
+        {
+            if (mb.destroyed) return;
+            if (mb.enabledState) { mb.enabledState = false; Messages.Send(mb, Messages.OnDisable); }
+            if (mb.awoken && !mb.destroyed) { mb.awoken = false; Messages.Send(mb, Messages.OnDestroy); }
+        }
+
+        static void DestroyTree(GameObject g)
+        {
+            var all = new List<GameObject>();
+            Gather(g, all);
+            foreach (var x in all) foreach (var c in x.components.ToArray()) if (c is MonoBehaviour mb && mb.enabledState) { mb.enabledState = false; Messages.Send(mb, Messages.OnDisable); }
+            foreach (var x in all) foreach (var c in x.components.ToArray()) if (c is MonoBehaviour mb) Shutdown(mb);
+            g.transform.SetParentRaw(null);
+            foreach (var x in all) { x.destroyed = true; foreach (var c in x.components) c.destroyed = true; }
+        }
+
+        static void Gather(GameObject g, List<GameObject> all)
+        {
+            all.Add(g);
+            foreach (var child in g.transform.children) Gather(child.gameObject, all);
+        }
+
+        internal static void ProcessPendingDestroys()
+        {
+            var due = pendingDestroys.FindAll(p => p.time <= Time.time + Time.Tolerance);
+            pendingDestroys.RemoveAll(p => due.Contains(p));
+            foreach (var p in due) DestroyNow(p.obj);
+        }
+
+        internal static void Prune()
+        {
+            gameObjects.RemoveAll(x => x.destroyed);
+            components.RemoveAll(x => x.destroyed);
+            behaviours.RemoveAll(x => x.destroyed);
+            agents.RemoveAll(x => x.destroyed);
+        }
+
+        internal static void Clear()
+        {
+            foreach (var g in gameObjects) g.destroyed = true;
+            foreach (var c in components) c.destroyed = true;
+            gameObjects.Clear(); components.Clear(); behaviours.Clear(); agents.Clear(); pendingDestroys.Clear();
+            loading = false;
+        }
+    }
+
+    // Instantiate: clones a hierarchy with Unity's serialization rules.
+    internal static class Cloner
+    {
+        const BindingFlags Fields = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+        static readonly Assembly engine = typeof(Object).Assembly;
+
+        internal static Object Instantiate(Object original, Transform parent, bool place, Vector3 position, Quaternion rotation)
+        {
+            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (!(original is GameObject) && !(original is Component))
+            {
+                Object asset = original.CloneAsset();
+                asset.name = original.name + "(Clone)";
+                return asset;
+            }
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
+            var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+            var pairs = new List<(Component, Component)>();
+            GameObject root = CopyTree(source, map, pairs);
+            foreach (var (src, dst) in pairs) CopyComponent(src, dst, map);
+            root.name = source.name + "(Clone)";
+            if (parent != null) root.transform.SetParentRaw(parent);
+            else if (!place) { position = source.transform.position; rotation = source.transform.rotation; place = true; }
+            if (place) { root.transform.position = position; root.transform.rotation = rotation; }
+            if (!Registry.loading) GameObject.SyncTree(root);
+            return map[original];
+        }
+
+        static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
+        {
+            var g = new GameObject(src.name) { layer = src.layer, tag = src.tag };
+            g.activeFlag = src.activeFlag;
+            map[src] = g;
+            map[src.transform] = g.transform;
+            g.transform.CopyLocal(src.transform);
+            foreach (var c in src.components)
+            {
+                if (c is Transform) continue;
+                var d = (Component)Activator.CreateInstance(c.GetType(), true);
+                g.Attach(d);
+                map[c] = d;
+                pairs.Add((c, d));
+            }
+            foreach (var child in src.transform.children) CopyTree(child.gameObject, map, pairs).transform.SetParentRaw(g.transform);
+            return g;
+        }
+
+        static void CopyComponent(Component src, Component dst, Dictionary<Object, Object> map)
+        {
+            if (src is Behaviour b) ((Behaviour)dst).enabledFlag = b.enabledFlag;
+            CopyFields(src, dst, src.GetType(), map, 0);
+        }
+
+        // Serialized fields: public or [SerializeField], not readonly/[NonSerialized], of a serializable type.
+        // Engine components copy all their state fields except [NonSerialized] ones.
+        static void CopyFields(object src, object dst, Type type, Dictionary<Object, Object> map, int depth)
+        {
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+            {
+                bool builtin = t.Assembly == engine;
+                foreach (var f in t.GetFields(Fields))
+                {
+                    if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute))) continue;
+                    if (!builtin && (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !Serializable(f.FieldType))) continue;
+                    f.SetValue(dst, Copy(f.GetValue(src), f.FieldType, map, depth));
+                }
+            }
+        }
+
+        static bool PlainClass(Type t) =>
+            t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsArray && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
+            && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly && !t.IsAbstract;
+
+        static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+
+        static bool Serializable(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsValueType) return t.Assembly == engine || t.IsDefined(typeof(SerializableAttribute), false);
+            if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
+            if (IsList(t)) return Serializable(t.GetGenericArguments()[0]);
+            return PlainClass(t);
+        }
+
+        static object Copy(object v, Type declared, Dictionary<Object, Object> map, int depth)
+        {
+            if (v == null)
+            {
+                // Unity's serializer never leaves a serialized array, list or plain class null.
+                if (depth > 7) return null;
+                if (declared.IsArray) return Array.CreateInstance(declared.GetElementType(), 0);
+                if (IsList(declared) || PlainClass(declared)) return Activator.CreateInstance(declared, true);
+                return null;
+            }
+            if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
+            Type t = v.GetType();
+            if (t.IsPrimitive || t.IsEnum || v is string || v is Delegate) return v;
+            if (t.IsValueType)
+            {
+                if (t.Assembly == engine) return v;
+                object boxed = v;
+                CopyFields(v, boxed, t, map, depth + 1);
+                return boxed;
+            }
+            if (v is Array a)
+            {
+                Type et = t.GetElementType();
+                var r = Array.CreateInstance(et, a.Length);
+                for (int i = 0; i < a.Length; i++) r.SetValue(Copy(a.GetValue(i), et, map, depth + 1), i);
+                return r;
+            }
+            if (IsList(t))
+            {
+                Type et = t.GetGenericArguments()[0];
+                var src = (System.Collections.IList)v;
+                var r = (System.Collections.IList)Activator.CreateInstance(t);
+                foreach (var e in src) r.Add(Copy(e, et, map, depth + 1));
+                return r;
+            }
+            if (PlainClass(t))
+            {
+                if (depth > 7) return null;
+                object r = t.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(t, true)
+                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                CopyFields(v, r, t, map, depth + 1);
+                return r;
+            }
+            return v;
+        }
+    }
+}
