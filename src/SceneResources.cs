@@ -31,6 +31,8 @@ public static class SceneResources {
 		}
 
 		var output = (GameObject)Object.Instantiate(prefab, position, rotation);
+		// Clones keep the prefab's name, which the game matches structures by.
+		output.name = prefab.name;
 		prefabs.Add(output, prefab);
 		return output;
 	}

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: vectors, quaternions, matrices, Mathf, Rect, Bounds, Ray, Color, AnimationCurve, Random.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -8,7 +7,6 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public static readonly float Epsilon = float.Epsilon;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
@@ -17,13 +15,8 @@ namespace UnityEngine
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Tan(float f) => (float)Math.Tan(f);
         public static float Asin(float f) => (float)Math.Asin(f);
-        public static float Acos(float f) => (float)Math.Acos(f);
-        public static float Atan(float f) => (float)Math.Atan(f);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
-        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-        public static float Exp(float f) => (float)Math.Exp(f);
-        public static float Log(float f) => (float)Math.Log(f);
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int v) => Math.Abs(v);
         public static float Min(float a, float b) => a < b ? a : b;
@@ -34,13 +27,11 @@ namespace UnityEngine
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
         public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
         public static float Round(float f) => (float)Math.Round(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Floor(float f) => (float)Math.Floor(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
@@ -49,7 +40,6 @@ namespace UnityEngine
             Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
         public static bool Approximately(float a, float b) =>
             Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        public static float DeltaAngle(float current, float target) { float d = Repeat(target - current, 360f); return d > 180f ? d - 360f : d; }
     }
 
     public struct Vector2 : IEquatable<Vector2>
@@ -59,20 +49,12 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0f, 0f);
         public static Vector2 one => new Vector2(1f, 1f);
         public static Vector2 up => new Vector2(0f, 1f);
-        public static Vector2 down => new Vector2(0f, -1f);
-        public static Vector2 left => new Vector2(-1f, 0f);
-        public static Vector2 right => new Vector2(1f, 0f);
-        public float this[int i] { get => i == 0 ? x : i == 1 ? y : throw new IndexOutOfRangeException(); set { if (i == 0) x = value; else if (i == 1) y = value; else throw new IndexOutOfRangeException(); } }
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => Mathf.Sqrt(sqrMagnitude);
         public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
         public void Normalize() { float m = magnitude; if (m > 1E-05f) { x /= m; y /= m; } else { x = 0f; y = 0f; } }
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
-        public static Vector2 MoveTowards(Vector2 c, Vector2 t, float maxDelta) { var d = t - c; float m = d.magnitude; return m <= maxDelta || m == 0f ? t : c + d / m * maxDelta; }
-        public static float Angle(Vector2 a, Vector2 b) => Vector3.Angle(a, b);
-        public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -86,7 +68,7 @@ namespace UnityEngine
         public bool Equals(Vector2 o) => x.Equals(o.x) && y.Equals(o.y);
         public override bool Equals(object o) => o is Vector2 v && Equals(v);
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
-        public override string ToString() => $"({x:F1}, {y:F1})";
+        public override string ToString() => FormattableString.Invariant($"({x:F1}, {y:F1})");
     }
 
     public struct Vector3 : IEquatable<Vector3>
@@ -111,7 +93,6 @@ namespace UnityEngine
         public float magnitude => Mathf.Sqrt(sqrMagnitude);
         public Vector3 normalized { get { var v = this; v.Normalize(); return v; } }
         public void Normalize() { float m = magnitude; if (m > 1E-05f) this = this / m; else this = zero; }
-        public void Set(float nx, float ny, float nz) { x = nx; y = ny; z = nz; }
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
@@ -193,7 +174,7 @@ namespace UnityEngine
         public bool Equals(Vector3 o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z);
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
-        public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
+        public override string ToString() => FormattableString.Invariant($"({x:F1}, {y:F1}, {z:F1})");
     }
 
     public struct Quaternion : IEquatable<Quaternion>
@@ -287,7 +268,6 @@ namespace UnityEngine
             float m = Mathf.Sqrt(Dot(q, q));
             return m < Mathf.Epsilon ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
-        public Quaternion normalized => Normalize(this);
 
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
@@ -307,12 +287,6 @@ namespace UnityEngine
             float th = (float)Math.Acos(d), s = Mathf.Sin(th);
             float wa = Mathf.Sin((1f - t) * th) / s, wb = Mathf.Sin(t * th) / s;
             return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegrees)
-        {
-            float angle = Angle(from, to);
-            return angle == 0f ? to : Slerp(from, to, Mathf.Min(1f, maxDegrees / angle));
         }
 
         public static float Angle(Quaternion a, Quaternion b)
@@ -339,7 +313,7 @@ namespace UnityEngine
         public bool Equals(Quaternion o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
         public override bool Equals(object o) => o is Quaternion q && Equals(q);
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-        public override string ToString() => $"({x:F1}, {y:F1}, {z:F1}, {w:F1})";
+        public override string ToString() => FormattableString.Invariant($"({x:F1}, {y:F1}, {z:F1}, {w:F1})");
     }
 
     // Column-major like Unity: this[row, column] = m[row + column * 4].
@@ -426,8 +400,6 @@ namespace UnityEngine
             return o;
         }
 
-        public Matrix4x4 transpose { get { var o = new Matrix4x4(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) o[r, c] = this[c, r]; return o; } }
-
         public Vector3 MultiplyPoint(Vector3 p)
         {
             Vector3 v = MultiplyPoint3x4(p);
@@ -442,8 +414,7 @@ namespace UnityEngine
             m00 * v.x + m01 * v.y + m02 * v.z,
             m10 * v.x + m11 * v.y + m12 * v.z,
             m20 * v.x + m21 * v.y + m22 * v.z);
-        public Vector3 GetColumn3(int c) => new Vector3(this[0, c], this[1, c], this[2, c]);
-        public override string ToString() => $"{m00:F3}\t{m01:F3}\t{m02:F3}\t{m03:F3}\n{m10:F3}\t{m11:F3}\t{m12:F3}\t{m13:F3}\n{m20:F3}\t{m21:F3}\t{m22:F3}\t{m23:F3}\n{m30:F3}\t{m31:F3}\t{m32:F3}\t{m33:F3}";
+        public override string ToString() => FormattableString.Invariant($"{m00:F3}\t{m01:F3}\t{m02:F3}\t{m03:F3}\n{m10:F3}\t{m11:F3}\t{m12:F3}\t{m13:F3}\n{m20:F3}\t{m21:F3}\t{m22:F3}\t{m23:F3}\n{m30:F3}\t{m31:F3}\t{m32:F3}\t{m33:F3}");
     }
 
     public struct Rect
@@ -459,7 +430,7 @@ namespace UnityEngine
         public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public bool Contains(Vector3 p) => Contains(new Vector2(p.x, p.y));
-        public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
+        public override string ToString() => FormattableString.Invariant($"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})");
     }
 
     public struct Bounds
@@ -471,8 +442,7 @@ namespace UnityEngine
         public Vector3 max => center + extents;
         public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
         public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
-        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-        public override string ToString() => $"Center: {center}, Extents: {extents}";
+        public override string ToString() => FormattableString.Invariant($"Center: {center}, Extents: {extents}");
     }
 
     public struct Ray
@@ -482,7 +452,7 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
         public Vector3 direction { get => dir; set => dir = value.normalized; }
         public Vector3 GetPoint(float distance) => origin + dir * distance;
-        public override string ToString() => $"Origin: {origin}, Dir: {dir}";
+        public override string ToString() => FormattableString.Invariant($"Origin: {origin}, Dir: {dir}");
     }
 
     public struct RaycastHit
@@ -503,21 +473,16 @@ namespace UnityEngine
         public static Color blue => new Color(0f, 0f, 1f);
         public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f);
         public static Color cyan => new Color(0f, 1f, 1f);
-        public static Color magenta => new Color(1f, 0f, 1f);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-        public static Color grey => gray;
         public static Color clear => new Color(0f, 0f, 0f, 0f);
         public static Color Lerp(Color x, Color y, float t)
         {
             t = Mathf.Clamp01(t);
             return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
         }
-        public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
-        public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
         public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
         public static Color operator *(Color x, float d) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
         public static Color operator *(float d, Color x) => x * d;
-        public static Color operator /(Color x, float d) => new Color(x.r / d, x.g / d, x.b / d, x.a / d);
         public static bool operator ==(Color x, Color y)
         {
             float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
@@ -527,7 +492,7 @@ namespace UnityEngine
         public bool Equals(Color o) => r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
         public override bool Equals(object o) => o is Color c && Equals(c);
         public override int GetHashCode() => r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
-        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
+        public override string ToString() => FormattableString.Invariant($"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})");
     }
 
     public struct Keyframe
@@ -543,17 +508,6 @@ namespace UnityEngine
     {
         public Keyframe[] keys;
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-        public int length => keys.Length;
-        public Keyframe this[int i] => keys[i];
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-
-        public int AddKey(float time, float value)
-        {
-            var list = new List<Keyframe>(keys) { new Keyframe(time, value) };
-            list.Sort((p, q) => p.time.CompareTo(q.time));
-            keys = list.ToArray();
-            return list.FindIndex(k => k.time == time);
-        }
 
         public float Evaluate(float t)
         {

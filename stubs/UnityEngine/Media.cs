@@ -17,13 +17,12 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float pitch = 1f, volume = 1f;
-        public bool loop, mute, playOnAwake = true;
+        public bool loop;
         public bool isPlaying { get; private set; }
         public int playCount, oneShotCount;
 
         public void Play() { isPlaying = true; playCount++; }
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
         public void PlayOneShot(AudioClip clip) => oneShotCount++;
         public void PlayOneShot(AudioClip clip, float volumeScale) => oneShotCount++;
     }
@@ -37,22 +36,15 @@ namespace UnityEngine
             public Vector3 velocity { get; set; }
             public float startSize { get; set; }
             public float startLifetime { get; set; }
-            public Color startColor { get; set; }
-            public float rotation { get; set; }
         }
 
         public bool isPlaying { get; private set; }
         public bool isStopped => !isPlaying;
         public int particleCount { get; private set; }
-        public bool loop = true, playOnAwake = true;
-        public float duration = 5f;
 
         public void Play() => isPlaying = true;
-        public void Play(bool withChildren) => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void Stop(bool withChildren) => isPlaying = false;
         public void Clear() => particleCount = 0;
-        public void Clear(bool withChildren) => particleCount = 0;
         public void Emit(int count) => particleCount += count;
         public void Emit(EmitParams emitParams, int count) => particleCount += count;
     }

@@ -10,24 +10,16 @@ namespace UnityEngine
 
         static void Write(string kind, object message) { if (!silent) Console.Error.WriteLine(kind + (message ?? "Null")); }
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
-        public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     // Editor drawing: nothing is drawn.
     public static class Gizmos
     {
         public static Color color { get; set; } = Color.white;
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
@@ -60,7 +52,6 @@ namespace UnityEngine
         }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = -1) =>
             Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = -1) => Raycast(ray, out _, maxDistance, layerMask);
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -78,7 +69,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) { menuItem = itemName; } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute { public readonly string componentMenu; public AddComponentMenu(string menuName) { componentMenu = menuName; } }
 

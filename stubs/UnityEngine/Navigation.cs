@@ -24,7 +24,6 @@ namespace UnityEngine
     {
         public Vector3[] corners = new Vector3[0];
         public NavMeshPathStatus status = NavMeshPathStatus.PathInvalid;
-        public void ClearCorners() { corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
     }
 
     public static class NavMesh
@@ -50,7 +49,7 @@ namespace UnityEngine
     public class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
-        public bool updateRotation = true, updatePosition = true, autoBraking = true, autoTraverseOffMeshLink = true, autoRepath = true;
+        public bool updateRotation = true, updatePosition = true;
         public int avoidancePriority = 50, areaMask = NavMesh.AllAreas;
         public bool isStopped;
         Vector3 dest, nextPos, vel;
@@ -70,12 +69,9 @@ namespace UnityEngine
         }
         public bool hasPath => pathSet;
         public bool pathPending => false;
-        public bool isPathStale => false;
-        public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
         public float remainingDistance => pathSet ? Vector3.Distance(navPosition, dest) : 0f;
         public Vector3 velocity { get => vel; set => vel = value; }
         public Vector3 nextPosition { get => navPosition; set { nextPos = value; hasNextPos = true; } }
-        public Vector3 steeringTarget => pathSet ? dest : navPosition;
 
         public Vector3 desiredVelocity
         {

@@ -40,25 +40,15 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, Vector3.zero, Quaternion.identity);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, true, position, rotation);
         public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            Transform t = original is GameObject g ? g.transform : original is Component c ? c.transform : null;
-            return t != null && instantiateInWorldSpace
-                ? Cloner.Instantiate(original, parent, true, t.position, t.rotation)
-                : Instantiate(original, parent);
-        }
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
 
         // Destroy takes effect at the end of the frame (or after t seconds of scaled time).
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) { if (obj != null) Registry.pendingDestroys.Add((obj, Time.time + t)); }
         public static void DestroyImmediate(Object obj) => Registry.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Registry.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
@@ -95,14 +85,12 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, null) { }
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             tr = new Transform();
             Attach(tr);
             Registry.gameObjects.Add(this);
-            if (components != null) foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform => tr;
@@ -253,9 +241,7 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => FrameLoop.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => FrameLoop.invokes.RemoveAll(i => i.target == this);
         public void CancelInvoke(string methodName) => FrameLoop.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-        public bool IsInvoking() => FrameLoop.invokes.Exists(i => i.target == this);
         public bool IsInvoking(string methodName) => FrameLoop.invokes.Exists(i => i.target == this && i.method == methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
     // Finds message methods by name (public or private, most-derived first), cached per type.
@@ -273,8 +259,6 @@ namespace UnityEngine
                 m = t.GetMethod(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
             return byName[(type, name)] = m;
         }
-
-        public static bool Has(MonoBehaviour mb, int message) => For(mb.GetType())[message] != null;
 
         static MethodInfo[] For(Type type)
         {

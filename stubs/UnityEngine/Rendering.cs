@@ -15,16 +15,13 @@ namespace UnityEngine
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
         Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-        Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
         public Shader shader;
-        public int renderQueue;
 
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source)
         {
             name = source.name;
             shader = source.shader;
-            renderQueue = source.renderQueue;
             CopyProperties(source);
         }
 
@@ -34,7 +31,6 @@ namespace UnityEngine
             colors = new Dictionary<string, Color>(s.colors);
             textures = new Dictionary<string, Texture>(s.textures);
             offsets = new Dictionary<string, Vector2>(s.offsets);
-            scales = new Dictionary<string, Vector2>(s.scales);
         }
 
         internal override Object CloneAsset()
@@ -46,22 +42,15 @@ namespace UnityEngine
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 
         public void SetFloat(string n, float v) => floats[n] = v;
         public float GetFloat(string n) => floats.TryGetValue(n, out var v) ? v : 0f;
-        public void SetInt(string n, int v) => floats[n] = v;
-        public int GetInt(string n) => (int)GetFloat(n);
         public void SetColor(string n, Color v) => colors[n] = v;
         public Color GetColor(string n) => colors.TryGetValue(n, out var v) ? v : Color.white;
         public void SetTexture(string n, Texture v) => textures[n] = v;
         public Texture GetTexture(string n) => textures.TryGetValue(n, out var v) ? v : null;
         public void SetTextureOffset(string n, Vector2 v) => offsets[n] = v;
         public Vector2 GetTextureOffset(string n) => offsets.TryGetValue(n, out var v) ? v : Vector2.zero;
-        public void SetTextureScale(string n, Vector2 v) => scales[n] = v;
-        public Vector2 GetTextureScale(string n) => scales.TryGetValue(n, out var v) ? v : Vector2.one;
-        public bool HasProperty(string n) => floats.ContainsKey(n) || colors.ContainsKey(n) || textures.ContainsKey(n);
     }
 
     public class Texture : Object
@@ -170,10 +159,6 @@ namespace UnityEngine
         public Color[] colors { get => (Color[])col.Clone(); set => col = (Color[])(value ?? new Color[0]).Clone(); }
         public int[] triangles { get => (int[])tri.Clone(); set => tri = (int[])(value ?? new int[0]).Clone(); }
         public int vertexCount => v.Length;
-        public int subMeshCount => 1;
-        public int[] GetTriangles(int submesh) => triangles;
-        public void SetTriangles(int[] triangles, int submesh) => this.triangles = triangles;
-        public void MarkDynamic() { }
 
         public void Clear()
         {
@@ -237,9 +222,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public bool orthographic;
-        public float orthographicSize = 5f, fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
-        public Color backgroundColor = Color.black;
-        public int cullingMask = -1;
+        public float orthographicSize = 5f, fieldOfView = 60f;
         public RenderTexture targetTexture;
         [NonSerialized] public int renderCount;
         float aspectValue = -1f;

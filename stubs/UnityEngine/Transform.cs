@@ -78,7 +78,6 @@ namespace UnityEngine
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
 
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
@@ -86,7 +85,6 @@ namespace UnityEngine
         public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
         public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
             Quaternion q = Quaternion.Euler(eulers);
@@ -100,16 +98,12 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRotation = lr * q;
             else rotation = q * rotation;
         }
-        public void Translate(Vector3 t) => Translate(t, Space.Self);
-        public void Translate(Vector3 t, Space relativeTo) => position += relativeTo == Space.Self ? TransformDirection(t) : t;
         public void LookAt(Vector3 target) => LookAt(target, Vector3.up);
         public void LookAt(Vector3 target, Vector3 worldUp) { Vector3 d = target - position; if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp); }
-        public void LookAt(Transform target) => LookAt(target.position);
 
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (ReferenceEquals(t, p)) return true; return false; }
 
         // A direct child by name, or a path "a/b/c".
         public Transform Find(string n)
