@@ -736,7 +736,10 @@ public static class DemoScene
         static CannonFireAnimation CannonAnimation(GameObject owner, Transform root)
         {
             var fire = Add<CannonFireAnimation>(owner);
-            fire.animatedElements = new[] { Make("BarrelL", root, new Vector3(-0.15f, 0, 0.3f)).transform, Make("BarrelR", root, new Vector3(0.15f, 0, 0.3f)).transform };
+            // The recoil moves each barrel between animationDirection and zero in its mount.
+            var mountL = Make("MountL", root, new Vector3(-0.15f, 0, 0.3f)).transform;
+            var mountR = Make("MountR", root, new Vector3(0.15f, 0, 0.3f)).transform;
+            fire.animatedElements = new[] { Make("BarrelL", mountL, Vector3.zero).transform, Make("BarrelR", mountR, Vector3.zero).transform };
             fire.firePoints = new[] { Make("FirePoint", fire.animatedElements[0], Vector3.forward * 0.3f).transform, Make("FirePoint", fire.animatedElements[1], Vector3.forward * 0.3f).transform };
             fire.animationDirection = Vector3.back * 0.2f;
             fire.animationTime = 0.3f;

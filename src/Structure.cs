@@ -192,6 +192,8 @@ public class Structure : Target
 
 	public override void Destroy ()
 	{
+		// The clone goes back to the pool: a structure lost under construction must not report a later one.
+		onConstructionCompleted = null;
 		OnDestroyed ();
 		platform.SetStructure (null);
 		platform = null;

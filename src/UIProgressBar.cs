@@ -2,26 +2,9 @@ using UnityEngine;
 
 public class UIProgressBar : UIElement {
 
-    const string PROGRESS_PARAM = "_Progress";
-
     public Renderer barRenderer;
 
-    float currentProgress;
-
     #region Params
-
-    /// <summary>
-    /// Filled share of the bar, 0 to 1, passed to the bar's material.
-    /// </summary>
-    public float progress {
-        get {
-            return currentProgress;
-        }
-        set {
-            currentProgress = value;
-            barRenderer.material.SetFloat(PROGRESS_PARAM, value);
-        }
-    }
 
     public float alpha {
         set {
