@@ -17,7 +17,6 @@ public class CombatTests
     static void StartAtWar()
     {
         Demo.Start();
-        FrameLoop.Step();
         Demo.player.AddEnemy(Demo.enemy);
         Demo.enemy.AddEnemy(Demo.player);
     }
@@ -152,7 +151,6 @@ public class CombatTests
     {
         var scenario = Demo.Start();
         var target = scenario.playerSettings.elements.OfType<DemoUnit>().First(e => e.target != null).target;
-        FrameLoop.Step();
         var gunner = Demo.player.elements.OfType<Unit>().First(u => u.position == new Vector3(9, 0, 9));
 
         Demo.RunUntil(() => !gunner.weapon.ready, 4);

@@ -10,7 +10,7 @@ public class ControlPointTests
 {
     static ControlPoint StartWithPointB(bool enableEnemy = true)
     {
-        Demo.Start().enableEnemy = enableEnemy;
+        Demo.Load().enableEnemy = enableEnemy;
         FrameLoop.Step();
         return Demo.map.controlPoints[1];
     }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -10,7 +11,10 @@ using Xunit;
 /// </summary>
 static class Demo
 {
-    public static DemoScenario Start(float snapshotDelay = 1000)
+    /// <summary>
+    /// Loads the scene; DemoScenario.Start has not run yet, so its settings can still be changed.
+    /// </summary>
+    public static DemoScenario Load(float snapshotDelay = 1000)
     {
         Debug.silent = true;
         FrameLoop.Reset();
@@ -20,6 +24,16 @@ static class Demo
         // Boot.Start loads the scene; its objects wake. DemoScenario.Start runs on the next frame.
         FrameLoop.Step();
         return Object.FindObjectOfType<DemoScenario>();
+    }
+
+    /// <summary>
+    /// Loads the scene and runs the frame in which DemoScenario sets up the factions.
+    /// </summary>
+    public static DemoScenario Start()
+    {
+        var scenario = Load();
+        FrameLoop.Step();
+        return scenario;
     }
 
     public static Map map { get { return Map.Find(); } }
@@ -40,5 +54,21 @@ static class Demo
             FrameLoop.Step();
         }
         Assert.True(condition(), "condition not met in time");
+    }
+
+    public static Unit UnitNear(Faction faction, float x, float z) => faction.elements.OfType<Unit>().OrderBy(u => Vector3.Distance(u.position, new Vector3(x, 0, z))).First();
+
+    public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
+    {
+        Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + ", got " + actual);
+    }
+
+    /// <summary>
+    /// Queues a touch and runs the frame that hands it on.
+    /// </summary>
+    public static void Touch(int id, Vector2 point, TouchPhase phase)
+    {
+        Input.AddTouch(id, point, phase);
+        FrameLoop.Step();
     }
 }

@@ -23,8 +23,8 @@ public class EffectsTests
     [Fact]
     public void GunnerFiresItsMachineGunWithGlowTracerAndSound()
     {
-        DemoSteps.Start();
-        var fire = (MGunFireAnimation)DemoSteps.UnitNear(Demo.player, 9, 9).weapon.fireAnimation;
+        Demo.Start();
+        var fire = (MGunFireAnimation)Demo.UnitNear(Demo.player, 9, 9).weapon.fireAnimation;
 
         Demo.RunUntil(() => Count(EffectsLibrary.EffectType.Glow) > 0, 3);
         Assert.Equal(1, Count(EffectsLibrary.EffectType.Tracer));
@@ -37,7 +37,7 @@ public class EffectsTests
     [Fact]
     public void EffectsLibraryEmitsIntoTheSystemOfEachType()
     {
-        DemoSteps.Start();
+        Demo.Start();
         var library = EffectsLibrary.Find();
         foreach (EffectsLibrary.EffectType type in System.Enum.GetValues(typeof(EffectsLibrary.EffectType)))
         {
@@ -53,7 +53,7 @@ public class EffectsTests
     [Fact]
     public void CannonFiresFlashAndShellAndItsBarrelsRecoilBackInPlace()
     {
-        DemoSteps.Start();
+        Demo.Start();
         var cannon = Attacker(1);
         var fire = (CannonFireAnimation)cannon.weapon.fireAnimation;
         var root = cannon.weapon.rootElement;
@@ -66,13 +66,13 @@ public class EffectsTests
 
         FrameLoop.Run(0.4f);
         for (int n = 0; n < places.Length; n++)
-            DemoSteps.Near(places[n], root.InverseTransformPoint(fire.animatedElements[n].position));
+            Demo.Near(places[n], root.InverseTransformPoint(fire.animatedElements[n].position));
     }
 
     [Fact]
     public void RocketsFlyABezierToTheTargetExplodeAndReturnToThePool()
     {
-        DemoSteps.Start();
+        Demo.Start();
         var target = Object.FindObjectOfType<DemoTarget>();
         Attacker(2);
         RocketAnimation rocket = null;
@@ -111,9 +111,9 @@ public class EffectsTests
     [Fact]
     public void ExplosionsTakeFactionColoursAndReturnToThePoolWhenDone()
     {
-        DemoSteps.Start();
+        Demo.Start();
         FrameLoop.Run(0.2f);
-        var walker = DemoSteps.UnitNear(Demo.player, 8, 2.5f);
+        var walker = Demo.UnitNear(Demo.player, 8, 2.5f);
         var position = walker.position;
         walker.Explose();
         var unitExplosion = Object.FindObjectsOfType<UnitExplosionEffect>().Single();
@@ -136,7 +136,7 @@ public class EffectsTests
         FrameLoop.Run(1);
         Assert.Empty(Object.FindObjectsOfType<StructureExplosionEffect>());
 
-        DemoSteps.UnitNear(Demo.player, 9, 9).Explose();
+        Demo.UnitNear(Demo.player, 9, 9).Explose();
         Assert.Same(unitExplosion, Object.FindObjectsOfType<UnitExplosionEffect>().Single());
     }
 }

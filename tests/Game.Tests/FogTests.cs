@@ -11,7 +11,6 @@ public class FogTests
     public void EnemyUnitStaysHiddenUntilAlliedUnitComesWithinDispelRange()
     {
         Demo.Start();
-        FrameLoop.Step();
         var enemy = CombatTests.Build(Demo.enemy, 4, 20);
         var scout = CombatTests.Build(Demo.player, 12, 20);
         var range = scout.fogController.dispellRange;
@@ -32,7 +31,6 @@ public class FogTests
     public void SeenEnemyStructureStaysDrawnUnderFogUntilItsPlaceIsSeenAfterDestruction()
     {
         Demo.Start();
-        FrameLoop.Step();
         var refinery = Demo.enemy.elements.OfType<Refinery>().Single();
         var view = refinery.GetComponentInChildren<StructureView>();
         var scout = CombatTests.Build(Demo.player, refinery.position.x, 5);

@@ -12,8 +12,8 @@ public class InputTests
 
     static void Tap(Vector2 point, Vector2 shift = default(Vector2))
     {
-        DemoSteps.Touch(0, point, TouchPhase.Began);
-        DemoSteps.Touch(0, point + shift, TouchPhase.Ended);
+        Demo.Touch(0, point, TouchPhase.Began);
+        Demo.Touch(0, point + shift, TouchPhase.Ended);
     }
 
     static Vector2 OnMap(Vector3 point) => Camera.main.WorldToScreenPoint(point);
@@ -23,7 +23,7 @@ public class InputTests
     [Fact]
     public void TapOnSelectionButtonClicksItAndTapsOnUnitRaiseTapThenDoubleTap()
     {
-        DemoSteps.Start();
+        Demo.Start();
         var button = UIController.Find<HUD>().selectionButton;
         var map = InteractiveElementController.Find();
         var events = new List<string>();
@@ -32,7 +32,7 @@ public class InputTests
         map.onElementTouch += e => events.Add("touch");
         map.onElementTap += e => events.Add("tap");
         map.onElementDoubleTap += e => events.Add("double");
-        var walker = OnMap(DemoSteps.UnitNear(Demo.player, 8, 2.5f).position);
+        var walker = OnMap(Demo.UnitNear(Demo.player, 8, 2.5f).position);
 
         Tap(OnUI(button));
         Tap(walker);
@@ -49,7 +49,7 @@ public class InputTests
     [Fact]
     public void TouchGoesToHighestOrderListenerThatTakesItAndItsLaterPhasesFollow()
     {
-        DemoSteps.Start();
+        Demo.Start();
         var button = UIController.Find<HUD>().selectionButton;
         var map = InteractiveElementController.Find();
         int clicks = 0, began = 0, ended = 0;
@@ -57,8 +57,8 @@ public class InputTests
         map.onTouchBegan += p => began++;
         map.onTouchEnded += p => ended++;
 
-        DemoSteps.Touch(0, OnMap(Ground), TouchPhase.Began);
-        DemoSteps.Touch(0, OnUI(button), TouchPhase.Ended);
+        Demo.Touch(0, OnMap(Ground), TouchPhase.Began);
+        Demo.Touch(0, OnUI(button), TouchPhase.Ended);
         Assert.Equal((0, 1, 1), (clicks, began, ended));
 
         // A disabled or selected button refuses the touch, and the map below takes it.
@@ -75,10 +75,10 @@ public class InputTests
     [Fact]
     public void DragsSwipeAssistOrCancelAndOnlyShortTouchesTap()
     {
-        DemoSteps.Start();
+        Demo.Start();
         var map = InteractiveElementController.Find();
-        var walker = DemoSteps.UnitNear(Demo.player, 8, 2.5f);
-        var flyer = DemoSteps.UnitNear(Demo.player, 3, 4);
+        var walker = Demo.UnitNear(Demo.player, 8, 2.5f);
+        var flyer = Demo.UnitNear(Demo.player, 3, 4);
         var events = new List<string>();
         map.onElementMoved += (e, p) => events.Add("moved");
         map.onElementSwipe += (e, p) => events.Add("swipe " + Mathf.RoundToInt(p.x) + "," + Mathf.RoundToInt(p.z));
@@ -88,18 +88,18 @@ public class InputTests
         map.onTouchMoved += (p, d) => events.Add("map moved");
 
         // The player's units are movable: a drag moves one, ending on empty ground swipes, on a unit assists.
-        DemoSteps.Touch(0, OnMap(walker.position), TouchPhase.Began);
-        DemoSteps.Touch(0, OnMap(Ground), TouchPhase.Moved);
-        DemoSteps.Touch(0, OnMap(Ground), TouchPhase.Ended);
+        Demo.Touch(0, OnMap(walker.position), TouchPhase.Began);
+        Demo.Touch(0, OnMap(Ground), TouchPhase.Moved);
+        Demo.Touch(0, OnMap(Ground), TouchPhase.Ended);
         Tap(OnMap(walker.position), OnMap(flyer.position) - OnMap(walker.position));
         Assert.Equal(new[] { "moved", "swipe 12,4", "assist True" }, events);
 
         // An enemy unit is not: moving off it beyond the tap distance cancels the selection.
         events.Clear();
-        var scout = OnMap(DemoSteps.UnitNear(Demo.enemy, 17, 13).position);
-        DemoSteps.Touch(0, scout, TouchPhase.Began);
-        DemoSteps.Touch(0, scout + new Vector2(300, 0), TouchPhase.Moved);
-        DemoSteps.Touch(0, scout + new Vector2(300, 0), TouchPhase.Ended);
+        var scout = OnMap(Demo.UnitNear(Demo.enemy, 17, 13).position);
+        Demo.Touch(0, scout, TouchPhase.Began);
+        Demo.Touch(0, scout + new Vector2(300, 0), TouchPhase.Moved);
+        Demo.Touch(0, scout + new Vector2(300, 0), TouchPhase.Ended);
         Tap(OnMap(Ground), new Vector2(2, 0));
         Tap(OnMap(Ground), new Vector2(300, 0));
         Assert.Equal(new[] { "cancel", "map moved", "tap 12,4" }, events);
@@ -108,20 +108,20 @@ public class InputTests
     [Fact]
     public void SecondFingerCancelsSelectionAndZooms()
     {
-        DemoSteps.Start();
+        Demo.Start();
         var map = InteractiveElementController.Find();
         var events = new List<string>();
         map.onMultiTouch += c => events.Add("multi " + c);
         map.onZoom += z => events.Add("zoom " + Mathf.Round(z));
         map.onElementSelectionCancel += e => events.Add("cancel");
         map.onSelectionCancel += c => events.Add("selection cancel");
-        var first = OnMap(DemoSteps.UnitNear(Demo.player, 8, 2.5f).position);
+        var first = OnMap(Demo.UnitNear(Demo.player, 8, 2.5f).position);
         var second = first + new Vector2(100, 0);
 
-        DemoSteps.Touch(0, first, TouchPhase.Began);
-        DemoSteps.Touch(1, second, TouchPhase.Began);
-        DemoSteps.Touch(1, second + new Vector2(50, 0), TouchPhase.Moved);
-        DemoSteps.Touch(1, second, TouchPhase.Moved);
+        Demo.Touch(0, first, TouchPhase.Began);
+        Demo.Touch(1, second, TouchPhase.Began);
+        Demo.Touch(1, second + new Vector2(50, 0), TouchPhase.Moved);
+        Demo.Touch(1, second, TouchPhase.Moved);
         Assert.Equal(new[] { "cancel", "selection cancel", "multi 2", "zoom 50", "zoom -50" }, events);
     }
 }

@@ -45,7 +45,6 @@ public class MapTests
     public void StartPointsMineralPointsAndNavMeshDistances()
     {
         Demo.Start();
-        FrameLoop.Step();
         var map = Demo.map;
 
         // A start point is remembered per id, and ids get different points.

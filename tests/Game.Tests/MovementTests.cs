@@ -11,7 +11,6 @@ public class MovementTests
     public void UnitMovesAtPlatformPlusWeaponSpeedHoldsOnArrivalAndLegsJumpOffMeshLinks()
     {
         Demo.Start();
-        FrameLoop.Step();
         var constructor = Demo.player.constructor;
         // A weapon that adds speed tells a sum from a difference.
         constructor.platforms[0].weapons[0].speed = 0.5f;

@@ -27,7 +27,7 @@ public class StartTests
     [Fact]
     public void DemoScenarioSetsUpFactionsHudCameraAndElements()
     {
-        var scenario = Demo.Start(snapshotDelay: 3);
+        var scenario = Demo.Load(snapshotDelay: 3);
         var flyer = scenario.playerSettings.elements.OfType<DemoUnit>().First(e => e.platform == 2);
         flyer.lifeTime = 2;
         FrameLoop.Step();
@@ -85,7 +85,7 @@ public class StartTests
     [Fact]
     public void HudShowsScenarioSupplyUntilTheFactionsSupplyChanges()
     {
-        var scenario = Demo.Start();
+        var scenario = Demo.Load();
         scenario.playerSettings.elements.Clear();
         FrameLoop.Step();
 

@@ -16,7 +16,6 @@ static class PlayerBase
     public static Faction Begin()
     {
         Demo.Start();
-        FrameLoop.Step();
         return Demo.player;
     }
 

@@ -14,14 +14,14 @@ public class VisualsTests
     [Fact]
     public void SceneGeneratesBorderMiniMapAndUnitIcon()
     {
-        DemoSteps.Start();
+        Demo.Start();
 
         // The border frames the 32 x 24 area in 40 x 32: its triangles face up and cover the frame once.
         var border = Object.FindObjectOfType<MapBorder>().GetComponent<MeshFilter>().sharedMesh;
         var vertices = border.vertices;
         var triangles = border.triangles;
         Assert.Equal((20, 72), (vertices.Length, triangles.Length));
-        DemoSteps.Near(new Vector3(40, 0, 32), border.bounds.size);
+        Demo.Near(new Vector3(40, 0, 32), border.bounds.size);
         float area = 0;
         for (int n = 0; n < triangles.Length; n += 3)
         {
@@ -35,10 +35,10 @@ public class VisualsTests
         var miniMap = Demo.map.miniMap;
         var tiles = miniMap.meshFilter.sharedMesh;
         Assert.Equal(48 * 4, tiles.vertices.Length);
-        DemoSteps.Near(new Vector3(-2, 0, -2), tiles.bounds.min);
-        DemoSteps.Near(new Vector3(30, 0, 22), tiles.bounds.max);
-        DemoSteps.Near(new Vector3(14, 19, 10), miniMap.GetWorldPoint(Vector2.zero));
-        DemoSteps.Near(new Vector3(30, 19, 26), miniMap.GetWorldPoint(Vector2.one));
+        Demo.Near(new Vector3(-2, 0, -2), tiles.bounds.min);
+        Demo.Near(new Vector3(30, 0, 22), tiles.bounds.max);
+        Demo.Near(new Vector3(14, 19, 10), miniMap.GetWorldPoint(Vector2.zero));
+        Demo.Near(new Vector3(30, 19, 26), miniMap.GetWorldPoint(Vector2.one));
 
         // The selection icon shows the chosen legs and cannon in the player's colours.
         var unitRenderer = UnitRenderer.Find();
@@ -57,7 +57,7 @@ public class VisualsTests
     [Fact]
     public void ConstructionShowsStagesInFactionColourWithLaserRaysOnTheStructure()
     {
-        DemoSteps.Start();
+        Demo.Start();
         var platform = Demo.map.controlPoints[0].platforms[0];
         var animation = platform.constructionAnimation;
         var view = platform.structure.GetComponentInChildren<StructureView>();
@@ -74,7 +74,7 @@ public class VisualsTests
         var quad = mesh.vertices.Select(v => laser.goTransform.TransformPoint(v)).ToArray();
         foreach (int n in cast())
         {
-            DemoSteps.Near(animation.heads[n].laserPoint, (quad[n * 4] + quad[n * 4 + 1]) / 2);
+            Demo.Near(animation.heads[n].laserPoint, (quad[n * 4] + quad[n * 4 + 1]) / 2);
             Assert.Contains(view.constructionVertices, v => Vector3.Distance(animation.goTransform.TransformPoint(v), (quad[n * 4 + 2] + quad[n * 4 + 3]) / 2) < 1e-3f);
         }
         Assert.Equal(0.25f * cast().Length, laser.audioSource.volume);
@@ -89,7 +89,7 @@ public class VisualsTests
     [Fact]
     public void CrystalsShrinkWithMineralsAndHiddenOnesAndBeaconsChangeOnlyWhenSeen()
     {
-        DemoSteps.Start();
+        Demo.Start();
         FrameLoop.Run(0.2f);
         // Crystal 2, which a harvester mines first, lies in the player's sight.
         var own = Demo.map.controlPoints[0].mineralPoint;
@@ -118,7 +118,7 @@ public class VisualsTests
     [Fact]
     public void HarvesterViewCastsItsLaserWhileMiningAndRaisesToolsWithTheCrystal()
     {
-        DemoSteps.Start();
+        Demo.Start();
         Harvester harvester = null;
         Demo.RunUntil(() => (harvester = Demo.enemy.elements.OfType<Harvester>().FirstOrDefault()) != null, 2);
         var view = harvester.view;
@@ -129,7 +129,7 @@ public class VisualsTests
         Assert.True(laser.rayElement.show && !laser.effect.isPlaying);
         Assert.InRange(laser.audioSource.pitch, 0.8f, 1.2f);
         FrameLoop.Run(0.6f);
-        DemoSteps.Near(Vector3.one, laser.rayElement.localScale);
+        Demo.Near(Vector3.one, laser.rayElement.localScale);
         Assert.True(laser.effect.isPlaying);
 
         Demo.RunUntil(() => view.crystal.show, 4);

@@ -10,7 +10,7 @@ public class WidgetTests
 {
     static Transform Paused()
     {
-        Demo.Start(snapshotDelay: 0.1f);
+        Demo.Load(snapshotDelay: 0.1f);
         Demo.RunUntil(() => Time.timeScale == 0, 1);
         return Object.FindObjectOfType<UIController>().transform;
     }
@@ -150,7 +150,7 @@ public class WidgetTests
         var parts = view.states.Append(view.label).ToArray();
         Assert.Equal(new[] { true, false, false, true }, Shown(parts));
 
-        DemoSteps.Touch(0, ui.GetComponent<UIController>().uiCamera.WorldToScreenPoint(button.position), TouchPhase.Began);
+        Demo.Touch(0, ui.GetComponent<UIController>().uiCamera.WorldToScreenPoint(button.position), TouchPhase.Began);
         Assert.Equal(new[] { false, true, false, true }, Shown(parts));
         button.disable = true;
         Assert.Equal(new[] { false, false, true, false }, Shown(parts));
