@@ -11,9 +11,7 @@ public class UIIndicator : UIElement {
 
     public void SetState(int state) {
         for (int i = 0; i < states.Length; i++) {
-            if (states[i] != null) {
-                states[i].show = (i == state);
-            }
+            states[i].show = (i == state);
         }
     }
 

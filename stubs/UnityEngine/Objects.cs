@@ -436,7 +436,7 @@ namespace UnityEngine
                 // Unity's serializer never leaves a serialized array, list or plain class null.
                 if (depth > 7) return null;
                 if (declared.IsArray) return Array.CreateInstance(declared.GetElementType(), 0);
-                if (IsList(declared) || PlainClass(declared)) return Activator.CreateInstance(declared, true);
+                if (IsList(declared) || PlainClass(declared)) return New(declared);
                 return null;
             }
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
@@ -467,13 +467,17 @@ namespace UnityEngine
             if (PlainClass(t))
             {
                 if (depth > 7) return null;
-                object r = t.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) != null
-                    ? Activator.CreateInstance(t, true)
-                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                object r = New(t);
                 CopyFields(v, r, t, map, depth + 1);
                 return r;
             }
             return v;
         }
+
+        // Like Unity's serializer, a class without a parameterless constructor is made without one.
+        static object New(Type t) =>
+            t.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
     }
 }
