@@ -11,11 +11,9 @@ namespace UnityEngine
         public static float timeScale { get => scale; set => scale = value; }
         public static float deltaTime => Step * scale;
         public static float unscaledDeltaTime => Step;
-        public static float fixedDeltaTime => Step;
         internal static double timeD, unscaledD;
         public static float time => (float)timeD;
         public static float unscaledTime => (float)unscaledD;
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; internal set; }
 
         internal static void Reset() { scale = 1f; timeD = unscaledD = 0.0; frameCount = 0; }

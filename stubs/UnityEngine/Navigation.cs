@@ -67,11 +67,7 @@ namespace UnityEngine
             pathSet = true;
             return true;
         }
-        public bool hasPath => pathSet;
-        public bool pathPending => false;
-        public float remainingDistance => pathSet ? Vector3.Distance(navPosition, dest) : 0f;
         public Vector3 velocity { get => vel; set => vel = value; }
-        public Vector3 nextPosition { get => navPosition; set { nextPos = value; hasNextPos = true; } }
 
         public Vector3 desiredVelocity
         {

@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         Dictionary<string, float> floats = new Dictionary<string, float>();
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
         public Shader shader;
 
@@ -29,7 +28,6 @@ namespace UnityEngine
         {
             floats = new Dictionary<string, float>(s.floats);
             colors = new Dictionary<string, Color>(s.colors);
-            textures = new Dictionary<string, Texture>(s.textures);
             offsets = new Dictionary<string, Vector2>(s.offsets);
         }
 
@@ -41,14 +39,10 @@ namespace UnityEngine
         }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         public void SetFloat(string n, float v) => floats[n] = v;
-        public float GetFloat(string n) => floats.TryGetValue(n, out var v) ? v : 0f;
         public void SetColor(string n, Color v) => colors[n] = v;
         public Color GetColor(string n) => colors.TryGetValue(n, out var v) ? v : Color.white;
-        public void SetTexture(string n, Texture v) => textures[n] = v;
-        public Texture GetTexture(string n) => textures.TryGetValue(n, out var v) ? v : null;
         public void SetTextureOffset(string n, Vector2 v) => offsets[n] = v;
         public Vector2 GetTextureOffset(string n) => offsets.TryGetValue(n, out var v) ? v : Vector2.zero;
     }
@@ -82,17 +76,11 @@ namespace UnityEngine
             get => shared.Length > 0 ? shared[0] : null;
             set { if (shared.Length == 0) shared = new Material[1]; else shared = (Material[])shared.Clone(); shared[0] = value; }
         }
-        public Material[] sharedMaterials { get => (Material[])shared.Clone(); set => shared = (Material[])value.Clone(); }
 
         public Material material
         {
             get { Own(); return sharedMaterial; }
             set { sharedMaterial = value; ownsMaterials = true; }
-        }
-        public Material[] materials
-        {
-            get { Own(); return (Material[])shared.Clone(); }
-            set { shared = (Material[])value.Clone(); ownsMaterials = true; }
         }
 
         void Own()
@@ -139,7 +127,7 @@ namespace UnityEngine
     public class Mesh : Object
     {
         Vector3[] v = new Vector3[0], n = new Vector3[0];
-        Vector2[] uv0 = new Vector2[0], uv1 = new Vector2[0];
+        Vector2[] uv0 = new Vector2[0];
         Color[] col = new Color[0];
         int[] tri = new int[0];
         public Bounds bounds { get; set; }
@@ -148,21 +136,19 @@ namespace UnityEngine
 
         internal override Object CloneAsset()
         {
-            var m = new Mesh { v = v, n = n, uv0 = uv0, uv1 = uv1, col = col, tri = tri, bounds = bounds };
+            var m = new Mesh { v = v, n = n, uv0 = uv0, col = col, tri = tri, bounds = bounds };
             return m;
         }
 
         public Vector3[] vertices { get => (Vector3[])v.Clone(); set => v = (Vector3[])(value ?? new Vector3[0]).Clone(); }
         public Vector3[] normals { get => (Vector3[])n.Clone(); set => n = (Vector3[])(value ?? new Vector3[0]).Clone(); }
         public Vector2[] uv { get => (Vector2[])uv0.Clone(); set => uv0 = (Vector2[])(value ?? new Vector2[0]).Clone(); }
-        public Vector2[] uv2 { get => (Vector2[])uv1.Clone(); set => uv1 = (Vector2[])(value ?? new Vector2[0]).Clone(); }
         public Color[] colors { get => (Color[])col.Clone(); set => col = (Color[])(value ?? new Color[0]).Clone(); }
         public int[] triangles { get => (int[])tri.Clone(); set => tri = (int[])(value ?? new int[0]).Clone(); }
-        public int vertexCount => v.Length;
 
         public void Clear()
         {
-            v = new Vector3[0]; n = new Vector3[0]; uv0 = new Vector2[0]; uv1 = new Vector2[0]; col = new Color[0]; tri = new int[0];
+            v = new Vector3[0]; n = new Vector3[0]; uv0 = new Vector2[0]; col = new Color[0]; tri = new int[0];
             bounds = default;
         }
 
@@ -191,12 +177,12 @@ namespace UnityEngine
         // Concatenates the meshes (vertices and normals through each instance's matrix), offsetting triangles.
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
         {
-            var vs = new List<Vector3>(); var ns = new List<Vector3>(); var u0 = new List<Vector2>(); var u1 = new List<Vector2>();
+            var vs = new List<Vector3>(); var ns = new List<Vector3>(); var u0 = new List<Vector2>();
             var cs = new List<Color>(); var ts = new List<int>();
-            bool anyN = false, anyU0 = false, anyU1 = false, anyC = false;
+            bool anyN = false, anyU0 = false, anyC = false;
             foreach (var ci in combine) if (ci.mesh != null)
             {
-                anyN |= ci.mesh.n.Length > 0; anyU0 |= ci.mesh.uv0.Length > 0; anyU1 |= ci.mesh.uv1.Length > 0; anyC |= ci.mesh.col.Length > 0;
+                anyN |= ci.mesh.n.Length > 0; anyU0 |= ci.mesh.uv0.Length > 0; anyC |= ci.mesh.col.Length > 0;
             }
             foreach (var ci in combine)
             {
@@ -209,12 +195,11 @@ namespace UnityEngine
                     vs.Add(mx.MultiplyPoint3x4(m.v[i]));
                     if (anyN) ns.Add(i < m.n.Length ? mx.MultiplyVector(m.n[i]).normalized : Vector3.zero);
                     if (anyU0) u0.Add(i < m.uv0.Length ? m.uv0[i] : Vector2.zero);
-                    if (anyU1) u1.Add(i < m.uv1.Length ? m.uv1[i] : Vector2.zero);
                     if (anyC) cs.Add(i < m.col.Length ? m.col[i] : Color.white);
                 }
                 foreach (int t in m.tri) ts.Add(t + offset);
             }
-            v = vs.ToArray(); n = ns.ToArray(); uv0 = u0.ToArray(); uv1 = u1.ToArray(); col = cs.ToArray(); tri = ts.ToArray();
+            v = vs.ToArray(); n = ns.ToArray(); uv0 = u0.ToArray(); col = cs.ToArray(); tri = ts.ToArray();
             RecalculateBounds();
         }
     }
@@ -225,9 +210,6 @@ namespace UnityEngine
         public float orthographicSize = 5f, fieldOfView = 60f;
         public RenderTexture targetTexture;
         [NonSerialized] public int renderCount;
-        float aspectValue = -1f;
-
-        public float aspect { get => aspectValue > 0f ? aspectValue : (float)Screen.width / Screen.height; set => aspectValue = value; }
 
         // The first live active enabled camera tagged "MainCamera", else the first live active enabled camera.
         public static Camera main
