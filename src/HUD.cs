@@ -11,14 +11,12 @@ public class HUD : UIContainer {
     #region Init
 
     /// <summary>
-    /// Shows the faction's resources and supply and keeps them in step with it.
+    /// Shows the faction's resources and keeps them in step with it.
     /// </summary>
     public void Init(Faction faction) {
         faction.onResourcesUpdated += OnResourcesUpdated;
-        faction.onSupplyUpdated += OnSupplyUpdated;
 
         resourcesBar.SetResources(faction.resources, true);
-        resourcesBar.SetSupply(faction.totalSupply, faction.supplyLimit);
     }
 
     #endregion
@@ -27,10 +25,6 @@ public class HUD : UIContainer {
 
     void OnResourcesUpdated(Faction faction, int value) {
         resourcesBar.SetResources(value, false);
-    }
-
-    void OnSupplyUpdated(Faction faction) {
-        resourcesBar.SetSupply(faction.totalSupply, faction.supplyLimit);
     }
 
     #endregion

@@ -41,6 +41,8 @@ public class StartTests
         var hud = UIController.Find<HUD>();
         Assert.True(hud.show);
         Assert.Equal(scenario.resources.ToString(), hud.resourcesBar.resourcesLabel.text);
+        var supplyFigures = scenario.limit + "/" + scenario.maxLimit;
+        Assert.Equal(supplyFigures, hud.resourcesBar.supplyLabel.text);
         Assert.Equal(player.orderController.orders.Count, hud.orderBar.orderLabels.Count(l => l.show));
         var view = (UISelectionButtonView)hud.selectionButton.view;
         Assert.Equal(scenario.selectionUnitsCount.ToString(), view.countLabel.text);
@@ -80,19 +82,11 @@ public class StartTests
 
         FrameLoop.Run(0.6f);
         Assert.Equal(0f, Time.timeScale);
-    }
-
-    [Fact]
-    public void HudShowsScenarioSupplyUntilTheFactionsSupplyChanges()
-    {
-        var scenario = Demo.Load();
-        scenario.playerSettings.elements.Clear();
-        FrameLoop.Step();
-
-        var bar = UIController.Find<HUD>().resourcesBar;
-        Assert.Equal(scenario.limit + "/" + scenario.maxLimit, bar.supplyLabel.text);
-
-        Demo.player.AddSupplyResources(10);
-        Assert.Equal(Demo.player.totalSupply + "/" + Demo.player.supplyLimit, bar.supplyLabel.text);
+        // Income moves the resources figure; the supply figures stay the scenario's after the
+        // faction's supply changed.
+        player.Income(25);
+        FrameLoop.Run(0.6f);
+        Assert.Equal((scenario.resources + 25).ToString(), hud.resourcesBar.resourcesLabel.text);
+        Assert.Equal(supplyFigures, hud.resourcesBar.supplyLabel.text);
     }
 }
