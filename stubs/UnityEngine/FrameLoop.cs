@@ -11,30 +11,28 @@ namespace UnityEngine
         public static float timeScale { get => scale; set => scale = value; }
         public static float deltaTime => Step * scale;
         public static float unscaledDeltaTime => Step;
-        internal static double timeD, unscaledD;
+        internal static double timeD;
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledD;
-        public static int frameCount { get; internal set; }
+                public static int frameCount { get; internal set; }
 
-        internal static void Reset() { scale = 1f; timeD = unscaledD = 0.0; frameCount = 0; }
+        internal static void Reset() { scale = 1f; timeD = 0.0; frameCount = 0; }
     }
 
     public static class FrameLoop
     {
-        internal class PendingInvoke { public MonoBehaviour target; public string method; public float time, repeat; }
+        internal class PendingInvoke { public MonoBehaviour target; public string method; public float time; }
         internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat) =>
-            invokes.Add(new PendingInvoke { target = target, method = method, time = Time.time + delay, repeat = repeat });
+        internal static void AddInvoke(MonoBehaviour target, string method, float delay) =>
+            invokes.Add(new PendingInvoke { target = target, method = method, time = Time.time + delay });
 
         static bool Live(MonoBehaviour mb) => !mb.destroyed && mb.enabledState;
 
-        // One frame: Start, FixedUpdate, agents, Update, due Invokes, LateUpdate, pending Destroys.
+        // One frame: Start, FixedUpdate, agents, Update, due Invokes, LateUpdate.
         public static void Step()
         {
             Time.frameCount++;
             Time.timeD += 0.02 * Time.timeScale;
-            Time.unscaledD += 0.02;
             Input.BeginFrame();
 
             var list = Registry.behaviours.ToArray();
@@ -47,7 +45,6 @@ namespace UnityEngine
             RunInvokes();
             foreach (var mb in list) if (mb.started && Live(mb)) Messages.Send(mb, Messages.LateUpdate);
 
-            Registry.ProcessPendingDestroys();
             Registry.Prune();
             Input.EndFrame();
         }
@@ -62,7 +59,7 @@ namespace UnityEngine
                 if (!invokes.Contains(inv)) continue;
                 if (inv.target.destroyed) { invokes.Remove(inv); continue; }
                 if (!inv.target.gameObject.activeInHierarchy) continue;
-                if (inv.repeat > 0f) inv.time += inv.repeat; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 var m = Messages.Find(inv.target.GetType(), inv.method);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + inv.target.GetType().Name + "." + inv.method + " couldn't be called.");
                 else Messages.Call(inv.target, m);
@@ -90,20 +87,12 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-    }
-
     public static class SceneManager
     {
         static readonly Dictionary<string, Action> loaders = new Dictionary<string, Action>();
-        static string active;
 
         // The host registers the code that builds a scene under its name.
         public static void Register(string name, Action loader) => loaders[name] = loader;
-
-        public static Scene GetActiveScene() => new Scene { name = active };
 
         // Destroys every object, builds the scene with Awake/OnEnable held back, then wakes what was built.
         public static void LoadScene(string name)
@@ -111,13 +100,11 @@ namespace UnityEngine.SceneManagement
             if (!loaders.TryGetValue(name, out var loader)) throw new ArgumentException("Scene '" + name + "' is not registered with SceneManager.Register.");
             foreach (var g in Registry.gameObjects.ToArray())
                 if (!g.destroyed && g.transform.parent == null) Registry.DestroyNow(g);
-            Registry.pendingDestroys.Clear();
             FrameLoop.invokes.Clear();
             Registry.Prune();
             Registry.loading = true;
             try { loader(); }
             finally { Registry.loading = false; }
-            active = name;
             foreach (var g in Registry.gameObjects.ToArray())
                 foreach (var c in g.components.ToArray())
                     if (c is MonoBehaviour mb) mb.Sync();

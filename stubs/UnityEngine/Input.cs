@@ -9,9 +9,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -21,12 +18,11 @@ namespace UnityEngine
 
         public static int touchCount => current.Count;
         public static Touch GetTouch(int index) => current[index];
-        public static Touch[] touches => current.ToArray();
 
         // Queued touches are what Input reports during the next FrameLoop.Step(); they are cleared at its end.
         public static void AddTouch(Touch touch) => queued.Add(touch);
         public static void AddTouch(int fingerId, Vector2 position, TouchPhase phase) =>
-            AddTouch(new Touch { fingerId = fingerId, position = position, phase = phase, tapCount = 1 });
+            AddTouch(new Touch { fingerId = fingerId, position = position, phase = phase });
 
         internal static void BeginFrame() { current.Clear(); current.AddRange(queued); queued.Clear(); }
         internal static void EndFrame() => current.Clear();

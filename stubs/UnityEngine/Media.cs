@@ -3,28 +3,19 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name };
     }
 
-    // isPlaying is true from Play() until Stop(); PlayOneShot only counts.
+    // isPlaying is true from Play() until Stop().
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float pitch = 1f, volume = 1f;
-        public bool loop;
         public bool isPlaying { get; private set; }
-        public int playCount, oneShotCount;
+        public int playCount;
 
         public void Play() { isPlaying = true; playCount++; }
         public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip clip) => oneShotCount++;
-        public void PlayOneShot(AudioClip clip, float volumeScale) => oneShotCount++;
     }
 
     // Counts particles emitted since the last Clear(); they never die on their own.
@@ -39,13 +30,11 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
         public int particleCount { get; private set; }
 
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
         public void Clear() => particleCount = 0;
-        public void Emit(int count) => particleCount += count;
         public void Emit(EmitParams emitParams, int count) => particleCount += count;
     }
 }

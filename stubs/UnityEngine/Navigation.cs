@@ -1,29 +1,20 @@
 // Stand-in for the Unity engine: a NavMeshAgent that drives straight at its destination, and a flat NavMesh.
 namespace UnityEngine
 {
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
-
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-        public int mask { get; set; }
-        public bool hit { get; set; }
     }
 
     public struct OffMeshLinkData
     {
         public Vector3 startPos { get; set; }
         public Vector3 endPos { get; set; }
-        public bool valid { get; set; }
-        public bool activated { get; set; }
     }
 
     public class NavMeshPath
     {
         public Vector3[] corners = new Vector3[0];
-        public NavMeshPathStatus status = NavMeshPathStatus.PathInvalid;
     }
 
     public static class NavMesh
@@ -32,32 +23,31 @@ namespace UnityEngine
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, hit = true, distance = 0f, mask = areaMask };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
 
         public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
         {
             path.corners = new[] { sourcePosition, targetPosition };
-            path.status = NavMeshPathStatus.PathComplete;
             return true;
         }
     }
 
     // The frame loop moves each active enabled agent once a frame (before Update) by speed × deltaTime toward its
-    // destination, stopping exactly at it (or at stoppingDistance), unless stopped or on an off-mesh link.
+    // destination, stopping exactly at it, unless stopped or on an off-mesh link.
     public class NavMeshAgent : Behaviour
     {
-        public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
-        public bool updateRotation = true, updatePosition = true;
+        public float speed = 3.5f, baseOffset;
+        public bool updateRotation = true;
         public int avoidancePriority = 50, areaMask = NavMesh.AllAreas;
         public bool isStopped;
-        Vector3 dest, nextPos, vel;
-        bool pathSet, onLink, hasNextPos;
+        Vector3 dest, vel;
+        bool pathSet, onLink;
         OffMeshLinkData link;
 
         Vector3 offset => new Vector3(0f, baseOffset, 0f);
-        Vector3 navPosition => updatePosition || !hasNextPos ? transform.position - offset : nextPos;
+        Vector3 navPosition => transform.position - offset;
 
         public Vector3 destination { get => pathSet ? dest : navPosition; set => SetDestination(value); }
         public bool SetDestination(Vector3 target)
@@ -67,7 +57,7 @@ namespace UnityEngine
             pathSet = true;
             return true;
         }
-        public Vector3 velocity { get => vel; set => vel = value; }
+        public Vector3 velocity => vel;
 
         public Vector3 desiredVelocity
         {
@@ -75,28 +65,18 @@ namespace UnityEngine
             {
                 if (!pathSet || isStopped || onLink) return Vector3.zero;
                 Vector3 d = dest - navPosition;
-                return d.magnitude > Mathf.Max(stoppingDistance, 1E-4f) ? d.normalized * speed : Vector3.zero;
+                return d.magnitude > 1E-4f ? d.normalized * speed : Vector3.zero;
             }
         }
 
         public void Stop() { isStopped = true; vel = Vector3.zero; }
         public void Resume() => isStopped = false;
-        public void ResetPath() { pathSet = false; vel = Vector3.zero; }
-        public bool Warp(Vector3 newPosition)
-        {
-            transform.position = newPosition + offset;
-            nextPos = newPosition;
-            pathSet = false;
-            vel = Vector3.zero;
-            return true;
-        }
 
         // Off-mesh links: the host or a test puts the agent on one; CompleteOffMeshLink lands it at endPos.
         public bool isOnOffMeshLink { get => onLink; set => onLink = value; }
         public OffMeshLinkData currentOffMeshLinkData => onLink ? link : default;
         public void SetOffMeshLink(OffMeshLinkData data)
         {
-            data.valid = true;
             link = data;
             onLink = true;
         }
@@ -104,8 +84,7 @@ namespace UnityEngine
         {
             if (!onLink) return;
             onLink = false;
-            nextPos = link.endPos;
-            if (updatePosition) transform.position = link.endPos + offset;
+            transform.position = link.endPos + offset;
             link = default;
         }
 
@@ -114,13 +93,11 @@ namespace UnityEngine
             vel = Vector3.zero;
             if (!pathSet || isStopped || onLink || dt <= 0f) return;
             Vector3 p = navPosition, d = dest - p;
-            float dist = d.magnitude, step = Mathf.Min(speed * dt, dist - stoppingDistance);
+            float dist = d.magnitude, step = Mathf.Min(speed * dt, dist);
             if (step <= 0f) return;
             Vector3 np = step >= dist ? dest : p + d / dist * step;
             vel = (np - p) / dt;
-            nextPos = np;
-            hasNextPos = true;
-            if (updatePosition) transform.position = np + offset;
+            transform.position = np + offset;
             Vector3 flat = new Vector3(d.x, 0f, d.z);
             if (updateRotation && flat.sqrMagnitude > 1E-8f) transform.rotation = Quaternion.LookRotation(flat);
         }

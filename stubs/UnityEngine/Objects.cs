@@ -15,7 +15,6 @@ namespace UnityEngine
         public string name { get => GetName(); set => SetName(value); }
         internal virtual string GetName() => objectName;
         internal virtual void SetName(string value) => objectName = value;
-        public int GetInstanceID() => id;
 
         // Unity's null: a destroyed object compares equal to null.
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
@@ -38,18 +37,11 @@ namespace UnityEngine
             return o;
         }
 
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, Vector3.zero, Quaternion.identity);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity);
+        public static Object Instantiate(Object original) => Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, true, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
 
-        // Destroy takes effect at the end of the frame (or after t seconds of scaled time).
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) { if (obj != null) Registry.pendingDestroys.Add((obj, Time.time + t)); }
         public static void DestroyImmediate(Object obj) => Registry.DestroyNow(obj);
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static T[] FindObjectsOfType<T>() where T : Object
@@ -81,10 +73,8 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeFlag = true;
         readonly Transform tr;
-        public int layer;
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -97,7 +87,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => activeFlag;
         public bool activeInHierarchy => !destroyed && activeFlag && (tr.parentT == null || tr.parentT.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -107,7 +96,7 @@ namespace UnityEngine
             if (was != activeInHierarchy) SyncTree(this);
         }
 
-        // Brings every behaviour of the subtree in line with its active/enabled state (Awake, OnEnable, OnDisable).
+        // Brings every behaviour of the subtree in line with its active/enabled state (Awake, OnEnable).
         internal static void SyncTree(GameObject g)
         {
             foreach (var c in g.components.ToArray()) if (c is MonoBehaviour mb) mb.Sync();
@@ -127,8 +116,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             if (c is MonoBehaviour mb) mb.Sync();
@@ -144,12 +132,6 @@ namespace UnityEngine
         {
             foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
             return null;
-        }
-        public T[] GetComponents<T>()
-        {
-            var r = new List<T>();
-            foreach (var c in components) if (c is T t) r.Add(t);
-            return r.ToArray();
         }
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -170,12 +152,6 @@ namespace UnityEngine
             foreach (var c in g.components) if (c is T t) r.Add(t);
             foreach (var child in g.tr.children) Collect(child.gameObject, includeInactive, r);
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = tr; t != null; t = t.parentT)
-                if (t.gameObject.activeInHierarchy) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default;
-        }
 
         public static GameObject Find(string name)
         {
@@ -191,16 +167,12 @@ namespace UnityEngine
         public Transform transform => go?.transform;
         internal override string GetName() => go != null ? go.name : base.GetName();
         internal override void SetName(string value) { if (go != null) go.name = value; else base.SetName(value); }
-        public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -218,7 +190,7 @@ namespace UnityEngine
     {
         internal bool awoken, started, enabledState;
 
-        // Awake once the object is first active in hierarchy (not during a scene load), then OnEnable/OnDisable as the state changes.
+        // Awake once the object is first active in hierarchy (not during a scene load), then OnEnable as it becomes enabled.
         internal void Sync()
         {
             if (destroyed || go == null) return;
@@ -234,21 +206,17 @@ namespace UnityEngine
             bool want = active && enabledFlag;
             if (want == enabledState || (want && Registry.loading)) return;
             enabledState = want;
-            Messages.Send(this, want ? Messages.OnEnable : Messages.OnDisable);
+            if (want) Messages.Send(this, Messages.OnEnable);
         }
 
-        public void Invoke(string methodName, float time) => FrameLoop.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => FrameLoop.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => FrameLoop.invokes.RemoveAll(i => i.target == this);
-        public void CancelInvoke(string methodName) => FrameLoop.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => FrameLoop.invokes.Exists(i => i.target == this && i.method == methodName);
+        public void Invoke(string methodName, float time) => FrameLoop.AddInvoke(this, methodName, time);
     }
 
     // Finds message methods by name (public or private, most-derived first), cached per type.
     internal static class Messages
     {
-        public const int Awake = 0, OnEnable = 1, OnDisable = 2, Start = 3, FixedUpdate = 4, Update = 5, LateUpdate = 6, OnDestroy = 7;
-        static readonly string[] names = { "Awake", "OnEnable", "OnDisable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnDestroy" };
+        public const int Awake = 0, OnEnable = 1, Start = 2, FixedUpdate = 3, Update = 4, LateUpdate = 5;
+        static readonly string[] names = { "Awake", "OnEnable", "Start", "FixedUpdate", "Update", "LateUpdate" };
         static readonly Dictionary<Type, MethodInfo[]> cache = new Dictionary<Type, MethodInfo[]>();
         static readonly Dictionary<(Type, string), MethodInfo> byName = new Dictionary<(Type, string), MethodInfo>();
 
@@ -275,14 +243,13 @@ namespace UnityEngine
         public static void Call(MonoBehaviour mb, MethodInfo m) => m?.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, null, null);
     }
 
-    // Every live object, in creation order, and the pending destroys.
+    // Every live object, in creation order.
     internal static class Registry
     {
         internal static readonly List<GameObject> gameObjects = new List<GameObject>();
         internal static readonly List<Component> components = new List<Component>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<NavMeshAgent> agents = new List<NavMeshAgent>();
-        internal static readonly List<(Object obj, float time)> pendingDestroys = new List<(Object, float)>();
         internal static bool loading;
 
         internal static void DestroyNow(Object o)
@@ -290,27 +257,14 @@ namespace UnityEngine
             if (o == null) return;
             if (o is GameObject g) { DestroyTree(g); return; }
             if (o is Transform) { Debug.LogError("Can't destroy Transform component of '" + o.name + "'."); return; }
-            if (o is Component c)
-            {
-                if (c is MonoBehaviour mb) Shutdown(mb);
-                c.go.components.Remove(c);
-            }
+            if (o is Component c) c.go.components.Remove(c);
             o.destroyed = true;
-        }
-
-        static void Shutdown(MonoBehaviour mb)
-        {
-            if (mb.destroyed) return;
-            if (mb.enabledState) { mb.enabledState = false; Messages.Send(mb, Messages.OnDisable); }
-            if (mb.awoken && !mb.destroyed) { mb.awoken = false; Messages.Send(mb, Messages.OnDestroy); }
         }
 
         static void DestroyTree(GameObject g)
         {
             var all = new List<GameObject>();
             Gather(g, all);
-            foreach (var x in all) foreach (var c in x.components.ToArray()) if (c is MonoBehaviour mb && mb.enabledState) { mb.enabledState = false; Messages.Send(mb, Messages.OnDisable); }
-            foreach (var x in all) foreach (var c in x.components.ToArray()) if (c is MonoBehaviour mb) Shutdown(mb);
             g.transform.SetParentRaw(null);
             foreach (var x in all) { x.destroyed = true; foreach (var c in x.components) c.destroyed = true; }
         }
@@ -319,13 +273,6 @@ namespace UnityEngine
         {
             all.Add(g);
             foreach (var child in g.transform.children) Gather(child.gameObject, all);
-        }
-
-        internal static void ProcessPendingDestroys()
-        {
-            var due = pendingDestroys.FindAll(p => p.time <= Time.time + Time.Tolerance);
-            pendingDestroys.RemoveAll(p => due.Contains(p));
-            foreach (var p in due) DestroyNow(p.obj);
         }
 
         internal static void Prune()
@@ -340,7 +287,7 @@ namespace UnityEngine
         {
             foreach (var g in gameObjects) g.destroyed = true;
             foreach (var c in components) c.destroyed = true;
-            gameObjects.Clear(); components.Clear(); behaviours.Clear(); agents.Clear(); pendingDestroys.Clear();
+            gameObjects.Clear(); components.Clear(); behaviours.Clear(); agents.Clear();
             loading = false;
         }
     }
@@ -351,7 +298,7 @@ namespace UnityEngine
         const BindingFlags Fields = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
         static readonly Assembly engine = typeof(Object).Assembly;
 
-        internal static Object Instantiate(Object original, Transform parent, bool place, Vector3 position, Quaternion rotation)
+        internal static Object Instantiate(Object original, bool place, Vector3 position, Quaternion rotation)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (!(original is GameObject) && !(original is Component))
@@ -366,8 +313,7 @@ namespace UnityEngine
             GameObject root = CopyTree(source, map, pairs);
             foreach (var (src, dst) in pairs) CopyComponent(src, dst, map);
             root.name = source.name + "(Clone)";
-            if (parent != null) root.transform.SetParentRaw(parent);
-            else if (!place) { position = source.transform.position; rotation = source.transform.rotation; place = true; }
+            if (!place) { position = source.transform.position; rotation = source.transform.rotation; place = true; }
             if (place) { root.transform.position = position; root.transform.rotation = rotation; }
             if (!Registry.loading) GameObject.SyncTree(root);
             return map[original];
@@ -375,7 +321,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
-            var g = new GameObject(src.name) { layer = src.layer, tag = src.tag };
+            var g = new GameObject(src.name) { tag = src.tag };
             g.activeFlag = src.activeFlag;
             map[src] = g;
             map[src.transform] = g.transform;
@@ -398,7 +344,7 @@ namespace UnityEngine
             CopyFields(src, dst, src.GetType(), map, 0);
         }
 
-        // Serialized fields: public or [SerializeField], not readonly/[NonSerialized], of a serializable type.
+        // Serialized fields: public, not readonly/[NonSerialized], of a serializable type.
         // Engine components copy all their state fields except [NonSerialized] ones.
         static void CopyFields(object src, object dst, Type type, Dictionary<Object, Object> map, int depth)
         {
@@ -408,7 +354,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(Fields))
                 {
                     if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute))) continue;
-                    if (!builtin && (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !Serializable(f.FieldType))) continue;
+                    if (!builtin && (!f.IsPublic || !Serializable(f.FieldType))) continue;
                     f.SetValue(dst, Copy(f.GetValue(src), f.FieldType, map, depth));
                 }
             }

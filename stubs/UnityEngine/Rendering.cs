@@ -14,13 +14,11 @@ namespace UnityEngine
         Dictionary<string, float> floats = new Dictionary<string, float>();
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
         Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-        public Shader shader;
 
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+        public Material(Shader shader) { name = shader != null ? shader.name : ""; }
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             CopyProperties(source);
         }
 
@@ -51,11 +49,6 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
     public class RenderTexture : Texture
@@ -119,7 +112,6 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh { get; set; }
-        public int subMeshIndex { get; set; }
         public Matrix4x4 transform { get; set; }
     }
 
@@ -146,12 +138,6 @@ namespace UnityEngine
         public Color[] colors { get => (Color[])col.Clone(); set => col = (Color[])(value ?? new Color[0]).Clone(); }
         public int[] triangles { get => (int[])tri.Clone(); set => tri = (int[])(value ?? new int[0]).Clone(); }
 
-        public void Clear()
-        {
-            v = new Vector3[0]; n = new Vector3[0]; uv0 = new Vector2[0]; col = new Color[0]; tri = new int[0];
-            bounds = default;
-        }
-
         public void RecalculateBounds()
         {
             if (v.Length == 0) { bounds = default; return; }
@@ -175,7 +161,7 @@ namespace UnityEngine
         }
 
         // Concatenates the meshes (vertices and normals through each instance's matrix), offsetting triangles.
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
+        public void CombineMeshes(CombineInstance[] combine)
         {
             var vs = new List<Vector3>(); var ns = new List<Vector3>(); var u0 = new List<Vector2>();
             var cs = new List<Color>(); var ts = new List<int>();
@@ -188,7 +174,7 @@ namespace UnityEngine
             {
                 Mesh m = ci.mesh;
                 if (m == null) continue;
-                Matrix4x4 mx = useMatrices ? ci.transform : Matrix4x4.identity;
+                Matrix4x4 mx = ci.transform;
                 int offset = vs.Count;
                 for (int i = 0; i < m.v.Length; i++)
                 {
@@ -207,7 +193,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public bool orthographic;
-        public float orthographicSize = 5f, fieldOfView = 60f;
+        public float orthographicSize = 5f;
         public RenderTexture targetTexture;
         [NonSerialized] public int renderCount;
 
@@ -220,7 +206,7 @@ namespace UnityEngine
                 foreach (var c in Registry.components)
                     if (c is Camera cam && cam.isActiveAndEnabled)
                     {
-                        if (cam.CompareTag("MainCamera")) return cam;
+                        if (cam.gameObject.tag == "MainCamera") return cam;
                         if (first == null) first = cam;
                     }
                 return first;
@@ -229,32 +215,13 @@ namespace UnityEngine
 
         public void Render() => renderCount++;
 
-        // Offsets of a screen point from the screen centre, in world units on the camera's right and up at unit depth (perspective) or anywhere (orthographic).
-        void Offsets(Vector3 p, out float a, out float b)
-        {
-            float h = Screen.height;
-            float k = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            a = (p.x - Screen.width / 2f) / h * 2f * k;
-            b = (p.y - h / 2f) / h * 2f * k;
-        }
-
+        // The scene's cameras are orthographic: a screen point's ray starts at its offset from the camera's centre, in world units on its right and up.
         public Ray ScreenPointToRay(Vector3 p)
         {
-            Offsets(p, out float a, out float b);
+            float h = Screen.height, k = orthographicSize;
+            float a = (p.x - Screen.width / 2f) / h * 2f * k, b = (p.y - h / 2f) / h * 2f * k;
             Transform t = transform;
-            return orthographic
-                ? new Ray(t.position + t.right * a + t.up * b, t.forward)
-                : new Ray(t.position, t.forward + t.right * a + t.up * b);
-        }
-
-        // z is the distance along the camera's forward.
-        public Vector3 ScreenToWorldPoint(Vector3 p)
-        {
-            Offsets(p, out float a, out float b);
-            Transform t = transform;
-            return orthographic
-                ? t.position + t.right * a + t.up * b + t.forward * p.z
-                : t.position + (t.forward + t.right * a + t.up * b) * p.z;
+            return new Ray(t.position + t.right * a + t.up * b, t.forward);
         }
 
         public Vector3 WorldToScreenPoint(Vector3 w)
@@ -262,8 +229,7 @@ namespace UnityEngine
             Transform t = transform;
             Vector3 d = w - t.position;
             float z = Vector3.Dot(d, t.forward), x = Vector3.Dot(d, t.right), y = Vector3.Dot(d, t.up);
-            float k = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * z;
-            float h = Screen.height;
+            float k = orthographicSize, h = Screen.height;
             return new Vector3(Screen.width / 2f + x / (2f * k) * h, h / 2f + y / (2f * k) * h, z);
         }
     }

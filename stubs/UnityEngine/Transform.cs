@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine: the Transform hierarchy (local pose, world pose through the parents' matrices).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum Space { World, Self }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Vector3 lp = Vector3.zero, ls = Vector3.one;
         Quaternion lr = Quaternion.identity;
@@ -26,7 +25,6 @@ namespace UnityEngine
         }
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (!p) p = null;
@@ -59,7 +57,6 @@ namespace UnityEngine
             get => parentT == null ? lr : parentT.rotation * lr;
             set => lr = Quaternion.Normalize(parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value);
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
@@ -78,7 +75,6 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
         public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
@@ -88,34 +84,7 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRotation = lr * q;
             else rotation = q * rotation;
         }
-        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRotation = lr * q;
-            else rotation = q * rotation;
-        }
-        public void LookAt(Vector3 target) => LookAt(target, Vector3.up);
-        public void LookAt(Vector3 target, Vector3 worldUp) { Vector3 d = target - position; if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp); }
 
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
-
-        // A direct child by name, or a path "a/b/c".
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform next = null;
-                foreach (var c in t.children) if (c.name == part) { next = c; break; }
-                if (next == null) return null;
-                t = next;
-            }
-            return t;
-        }
-
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }
 }

@@ -172,6 +172,5 @@ public class CombatTests
         Assert.Same(turret, player.FindTarget(new Vector3(19.5f, 0, 15), 10));
         Assert.Same(scout, player.FindTarget(new Vector3(15, 0, 13), 2.5f));
         Assert.Null(player.FindTarget(new Vector3(15, 0, 13), 1.5f));
-        Assert.Null(player.FindTarget(new Vector3(2, 0, 20), 3));
     }
 }

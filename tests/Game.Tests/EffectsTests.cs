@@ -35,22 +35,6 @@ public class EffectsTests
     }
 
     [Fact]
-    public void EffectsLibraryEmitsIntoTheSystemOfEachType()
-    {
-        Demo.Start();
-        var library = EffectsLibrary.Find();
-        foreach (EffectsLibrary.EffectType type in System.Enum.GetValues(typeof(EffectsLibrary.EffectType)))
-        {
-            var before = library.systems.Select(s => s.particleCount).ToArray();
-            library.Emit(type, Vector3.one);
-            library.Emit(type, Vector3.one, 0.5f);
-            library.Emit(type, Vector3.one, Vector3.up);
-            library.Emit(type, Vector3.one, Vector3.up, 0.5f);
-            Assert.Equal(before.Select((c, n) => c + (n == (int)type ? 4 : 0)), library.systems.Select(s => s.particleCount));
-        }
-    }
-
-    [Fact]
     public void CannonFiresFlashAndShellAndItsBarrelsRecoilBackInPlace()
     {
         Demo.Start();

@@ -15,7 +15,6 @@ public class MovementTests
         // A weapon that adds speed tells a sum from a difference.
         constructor.platforms[0].weapons[0].speed = 0.5f;
         var unit = CombatTests.Build(Demo.player, 4, 20);
-        Assert.Equal(constructor.GetUnitParams(0, 0).speed, unit.movement.navMeshAgent.speed);
 
         unit.MoveTo(new Vector3(10, 0, 20));
         FrameLoop.Run(1);

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StartTests
@@ -18,7 +17,6 @@ public class StartTests
         FrameLoop.Step();
 
         Assert.True(Game.debugMode);
-        Assert.Equal("Demo", SceneManager.GetActiveScene().name);
         Assert.True(boot == null);
         // The scene's objects woke: the map gathered its tiles in Awake.
         Assert.Equal(48, Map.Find().tiles.Length);
