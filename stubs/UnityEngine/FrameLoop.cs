@@ -13,7 +13,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime => Step;
         internal static double timeD;
         public static float time => (float)timeD;
-                public static int frameCount { get; internal set; }
+        public static int frameCount { get; internal set; }
 
         internal static void Reset() { scale = 1f; timeD = 0.0; frameCount = 0; }
     }

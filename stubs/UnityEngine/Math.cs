@@ -415,11 +415,11 @@ namespace UnityEngine
 
     public struct Keyframe
     {
-        public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
+        public float time, value;
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
-    // Linear between keys, clamped outside them (tangents are kept but not used).
+    // Linear between keys, clamped outside them.
     [Serializable]
     public class AnimationCurve
     {

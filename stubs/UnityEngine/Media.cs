@@ -12,9 +12,8 @@ namespace UnityEngine
         public AudioClip clip;
         public float pitch = 1f, volume = 1f;
         public bool isPlaying { get; private set; }
-        public int playCount;
 
-        public void Play() { isPlaying = true; playCount++; }
+        public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
     }
 

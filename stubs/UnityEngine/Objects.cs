@@ -313,8 +313,9 @@ namespace UnityEngine
             GameObject root = CopyTree(source, map, pairs);
             foreach (var (src, dst) in pairs) CopyComponent(src, dst, map);
             root.name = source.name + "(Clone)";
-            if (!place) { position = source.transform.position; rotation = source.transform.rotation; place = true; }
-            if (place) { root.transform.position = position; root.transform.rotation = rotation; }
+            if (!place) { position = source.transform.position; rotation = source.transform.rotation; }
+            root.transform.position = position;
+            root.transform.rotation = rotation;
             if (!Registry.loading) GameObject.SyncTree(root);
             return map[original];
         }
