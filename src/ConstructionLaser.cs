@@ -60,7 +60,7 @@ public class ConstructionLaser : AObject
 
 		Vector3 CalculateVertex (Vector3 location, Vector3 direction, float height, Vector3 normal)
 		{
-			return location + Vector3.Cross (normal, direction).normalized * height / 2;
+			return location + Vector3.Cross (normal, direction).normalized * height;
 		}
 	}
 
@@ -218,6 +218,6 @@ public class ConstructionLaser : AObject
 	void OnDrawGizmosSelected ()
 	{
 		Gizmos.color = Color.yellow;
-		Gizmos.DrawWireCube (position + bounds.center, bounds.extents);
+		Gizmos.DrawWireCube (position + bounds.center, bounds.size);
 	}
 }

@@ -349,7 +349,7 @@ public class InteractiveElementController : UIElement, UIEventListener
                                 else
                                 {
                                     Vector2 e = elementTouch.startScreenPosition - touch.screenPosition;
-                                    if (e.sqrMagnitude > this.maxTapDelta)
+                                    if (e.magnitude > this.maxTapDelta)
                                     {
                                         this.OnElementSelectionCancel(elementTouch.element);
                                         elementTouch.element = null;
@@ -370,6 +370,11 @@ public class InteractiveElementController : UIElement, UIEventListener
                 {
                     if (elementTouch.type == ElementTouch.Type.Zoom)
                     {
+                        //Оставшееся касание выходит из режима зума
+                        for (int j = 0; j < this.touches.Length; j++)
+                        {
+                            this.touches[j].type = ElementTouch.Type.Move;
+                        }
                     }
                     else
                     {
@@ -381,7 +386,7 @@ public class InteractiveElementController : UIElement, UIEventListener
                                 InteractiveElement element2 = this.GetElementAtPoint(hit.point, hit.normal);
                                 if (elementTouch.element == element2)
                                 {
-                                    if (element2.movable || (elementTouch.startScreenPosition - touch.screenPosition).sqrMagnitude < this.maxTapDelta)
+                                    if (element2.movable || (elementTouch.startScreenPosition - touch.screenPosition).magnitude < this.maxTapDelta)
                                     {
                                         if (elementTouch.tapCount > 1)
                                         {
@@ -409,7 +414,7 @@ public class InteractiveElementController : UIElement, UIEventListener
                             }
                             else
                             {
-                                if ((elementTouch.startScreenPosition - touch.screenPosition).sqrMagnitude < maxTapDelta)
+                                if ((elementTouch.startScreenPosition - touch.screenPosition).magnitude < maxTapDelta)
                                 {
                                     this.OnTap(hit.point);
                                 }

@@ -68,7 +68,7 @@ public class LegsPlatfromAnimation : UnitComponentAnimation {
     }
 
     void OnMovementStateUpdated(Movement movement, Movement.State state) {
-        if (visible == true) {
+        if (visible == true && tracksEffect == true) {
             if (state == Movement.State.Jumping || state == Movement.State.Landing) {
                 for (int i = 0; i < trackPoints.Length; i++) {
                     effectsLibrary.Emit(EffectsLibrary.EffectType.Dust, goTransform.TransformPoint(trackPoints[i]));
@@ -112,7 +112,7 @@ public class LegsPlatfromAnimation : UnitComponentAnimation {
                     SetLegsAnimation(animationProgress);
 
                     Vector3 directionVector = position - previousTrackPosition;
-                    if (directionVector.sqrMagnitude > tracksDistance * tracksDistance) {
+                    if (tracksEffect && directionVector.sqrMagnitude > tracksDistance * tracksDistance) {
                         previousTrackPosition = position;
                         effectsLibrary.Emit(
                             EffectsLibrary.EffectType.FootTrack, 

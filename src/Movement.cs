@@ -154,23 +154,15 @@ public class Movement : AObject
 
                 if (stopOnStuck)
                 {
-                    if (position != previousPosition)
+                    deltaPosition += position - previousPosition;
+                    stuckTicker++;
+                    if (stuckTicker >= STUCK_DELAY)
                     {
-                        deltaPosition += position - previousPosition;
-                        stuckTicker++;
-                        if (stuckTicker >= STUCK_DELAY)
+                        if (deltaPosition.sqrMagnitude < STUCK_DISTANCE)
                         {
-                            if (deltaPosition.sqrMagnitude < STUCK_DISTANCE)
-                            {
-                                OnStuck();
-                            }
-
-                            deltaPosition = Vector3.zero;
-                            stuckTicker = 0;
+                            OnStuck();
                         }
-                    }
-                    else
-                    {
+
                         deltaPosition = Vector3.zero;
                         stuckTicker = 0;
                     }

@@ -168,7 +168,7 @@ public class Structure : Target
 	{
 		base.Hit (damage);
         if (state == State.Default && heathRate < 1) {
-			state = State.Repairable;
+			SetState (State.Repairable);
         }
 		if (statusBar != null) {
 			statusBar.SetStatus (heathRate);

@@ -9,8 +9,8 @@ public class UIMoveAnimation : UIAnimation {
 		public string name;
 		public Transform rootTransform;
 		/// <summary>
-		/// Start and end are local positions. The gizmos draw them as offsets from rootTransform's
-		/// world position.
+		/// Start and end are local positions. The gizmos draw them in the space of rootTransform's
+		/// parent.
 		/// </summary>
 		public Vector3 startPosition;
 		public Vector3 endPosition;
@@ -21,13 +21,17 @@ public class UIMoveAnimation : UIAnimation {
 
 		public void DrawGizmos () {
 			if (rootTransform != null) {
+				var parent = rootTransform.parent;
+				var start = parent == null ? startPosition : parent.TransformPoint(startPosition);
+				var end = parent == null ? endPosition : parent.TransformPoint(endPosition);
+
 				Gizmos.color = Color.yellow;
-				Gizmos.DrawCube(rootTransform.position + startPosition, Vector3.one * 5f);
+				Gizmos.DrawCube(start, Vector3.one * 5f);
 
 				Gizmos.color = Color.cyan;
-				Gizmos.DrawCube(rootTransform.position + endPosition, Vector3.one * 5f);
+				Gizmos.DrawCube(end, Vector3.one * 5f);
 
-				Gizmos.DrawLine(rootTransform.position + startPosition, rootTransform.position + endPosition);
+				Gizmos.DrawLine(start, end);
 			}
 		}
 

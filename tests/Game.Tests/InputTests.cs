@@ -123,5 +123,10 @@ public class InputTests
         Demo.Touch(1, second + new Vector2(50, 0), TouchPhase.Moved);
         Demo.Touch(1, second, TouchPhase.Moved);
         Assert.Equal(new[] { "cancel", "selection cancel", "multi 2", "zoom 50", "zoom -50" }, events);
+
+        // With one finger lifted the other no longer zooms.
+        Demo.Touch(0, first, TouchPhase.Ended);
+        Demo.Touch(1, second + new Vector2(50, 0), TouchPhase.Moved);
+        Assert.Equal(5, events.Count);
     }
 }

@@ -24,6 +24,8 @@ public class MovementTests
         Assert.InRange(Vector3.Distance(new Vector3(10, 0, 20), unit.position), 0, unit.movement.stoppingDistance);
         Assert.Equal(Movement.State.Staying, unit.movement.state);
 
+        // Legs without the tracks effect leave no tracks and raise no dust.
+        ((LegsPlatfromAnimation)constructor.platforms[1].platformAnimation).tracksEffect = false;
         var walker = CombatTests.Build(Demo.player, 4, 16, 1);
         var states = new List<Movement.State>();
         walker.movement.onStateUpdated += (m, s) => states.Add(s);

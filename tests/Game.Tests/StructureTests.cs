@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -88,8 +89,10 @@ public class StructureTests
         var platform = PlayerBase.Platform(PlayerBase.FACTORY);
         var factory = platform.structure;
 
+        var states = new List<Structure.State>();
+        factory.onStateUpdated += (s, state) => states.Add(state);
         factory.Hit(new Damage(100));
-        Assert.Equal(Structure.State.Repairable, factory.state);
+        Assert.Equal(new[] { Structure.State.Repairable }, states);
         Assert.Equal(Mathf.RoundToInt(0.8f * factory.refundPriceRate * factory.price), factory.refundPrice);
 
         int paid = 0, last = player.resources;
