@@ -112,7 +112,7 @@ public class LegsPlatfromAnimation : UnitComponentAnimation {
                     SetLegsAnimation(animationProgress);
 
                     Vector3 directionVector = position - previousTrackPosition;
-                    if (tracksEffect && directionVector.sqrMagnitude > tracksDistance * tracksDistance) {
+                    if (tracksEffect == true && directionVector.sqrMagnitude > tracksDistance * tracksDistance) {
                         previousTrackPosition = position;
                         effectsLibrary.Emit(
                             EffectsLibrary.EffectType.FootTrack, 
