@@ -55,7 +55,7 @@ public class RocketAnimation : Effect {
         Vector3 direction = goTransform.right;
 
         quadBez.point0 = position;
-        quadBez.point1 = Vector3.Lerp(position, point, 0.5f) + direction * UnityEngine.Random.Range(-1.0f, 1.0f);
+        quadBez.point1 = Vector3.Lerp(position, point, 0.5f) + direction * UnityEngine.Random.Range(-SPREADING, SPREADING);
         quadBez.point2 = point;
 
         timer = 0;
