@@ -42,11 +42,11 @@ public class ConstructionLaser : AObject
 			endPoint = pointB;
 			
 			Vector3 direction = (pointB - pointA).normalized;
-			Matrix4x4 localToWorld = transform.worldToLocalMatrix;
-			vertices [indexes [0]] = localToWorld.MultiplyPoint (CalculateVertex (pointA, direction, -width / 2, normal));
-			vertices [indexes [1]] = localToWorld.MultiplyPoint (CalculateVertex (pointA, direction, width / 2, normal));
-			vertices [indexes [2]] = localToWorld.MultiplyPoint (CalculateVertex (pointB, direction, -width / 2, normal));
-			vertices [indexes [3]] = localToWorld.MultiplyPoint (CalculateVertex (pointB, direction, width / 2, normal));
+			Matrix4x4 worldToLocal = transform.worldToLocalMatrix;
+			vertices [indexes [0]] = worldToLocal.MultiplyPoint (CalculateVertex (pointA, direction, -width / 2, normal));
+			vertices [indexes [1]] = worldToLocal.MultiplyPoint (CalculateVertex (pointA, direction, width / 2, normal));
+			vertices [indexes [2]] = worldToLocal.MultiplyPoint (CalculateVertex (pointB, direction, -width / 2, normal));
+			vertices [indexes [3]] = worldToLocal.MultiplyPoint (CalculateVertex (pointB, direction, width / 2, normal));
 		}
 
 		public void Hide (Vector3[] vertices)
@@ -58,9 +58,9 @@ public class ConstructionLaser : AObject
 			vertices [indexes [3]] = Vector3.zero;
 		}
 
-		Vector3 CalculateVertex (Vector3 location, Vector3 direction, float height, Vector3 normal)
+		Vector3 CalculateVertex (Vector3 location, Vector3 direction, float offset, Vector3 normal)
 		{
-			return location + Vector3.Cross (normal, direction).normalized * height;
+			return location + Vector3.Cross (normal, direction).normalized * offset;
 		}
 	}
 
@@ -114,14 +114,14 @@ public class ConstructionLaser : AObject
 		vertices = new Vector3[4 * raysCount];
 		int[] triangles = new int[6 * raysCount];
 		for (int i=0; i < raysCount; i++) {
-			int a = i * 6;
-			int b = i * 4;
-			triangles [a] = b;
-			triangles [a + 1] = b + 2;
-			triangles [a + 2] = b + 1;
-			triangles [a + 3] = b + 2;
-			triangles [a + 4] = b + 3;
-			triangles [a + 5] = b + 1;
+			int triangleIndex = i * 6;
+			int vertexIndex = i * 4;
+			triangles [triangleIndex] = vertexIndex;
+			triangles [triangleIndex + 1] = vertexIndex + 2;
+			triangles [triangleIndex + 2] = vertexIndex + 1;
+			triangles [triangleIndex + 3] = vertexIndex + 2;
+			triangles [triangleIndex + 4] = vertexIndex + 3;
+			triangles [triangleIndex + 5] = vertexIndex + 1;
 		}
 		Vector2[] uv = new Vector2[4 * raysCount];
 		for (int i=0; i < raysCount; i++) {

@@ -4,7 +4,7 @@ public class FPSCounter : MonoBehaviour {
 	public UIText textLabel;
 
 	private int framesCount;
-	private float fps;
+	private float fpsSum;
 	private float timer = 0f;
 
 
@@ -18,13 +18,13 @@ public class FPSCounter : MonoBehaviour {
 		// The label shows the mean of per-frame rates over about one second. The reporting frame
 		// seeds the next window.
 		if (timer >= 1f) {
-			textLabel.text = string.Format("FPS : {0}", Mathf.RoundToInt(fps / framesCount));
+			textLabel.text = string.Format("FPS : {0}", Mathf.RoundToInt(fpsSum / framesCount));
 
 			timer -= (1f + deltaTime);
-			fps = 1f / Time.unscaledDeltaTime;
+			fpsSum = 1f / Time.unscaledDeltaTime;
 			framesCount = 1;
 		} else {
-			fps += 1f / deltaTime;
+			fpsSum += 1f / deltaTime;
 
 			timer += deltaTime;
 			++framesCount;

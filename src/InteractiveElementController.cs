@@ -196,22 +196,22 @@ public class InteractiveElementController : UIElement, UIEventListener
     public InteractiveElement GetElementAtPoint(Vector3 point, Vector3 normal)
     {
         InteractiveElement element = null;
-        float dist = float.PositiveInfinity;
+        float minSqrDistance = float.PositiveInfinity;
         int priority = 0;
         for (int i = 0; i < this.elements.Count; i++)
         {
             InteractiveElement item = elements[i];
             if (!item.disable)
             {
-                Vector3 p = this.GetProjection(item.pivot, this.cameraDirection, point, normal);
-                float t = (point - p).sqrMagnitude;
-                float e = (activeRadius + item.bound) * (activeRadius + item.bound);
-                if (t < e)
+                Vector3 projection = this.GetProjection(item.pivot, this.cameraDirection, point, normal);
+                float sqrDistance = (point - projection).sqrMagnitude;
+                float sqrRadius = (activeRadius + item.bound) * (activeRadius + item.bound);
+                if (sqrDistance < sqrRadius)
                 {
-                    if (item.priority > priority || (item.priority == priority && t < dist))
+                    if (item.priority > priority || (item.priority == priority && sqrDistance < minSqrDistance))
                     {
                         priority = item.priority;
-                        dist = t;
+                        minSqrDistance = sqrDistance;
                         element = item;
                     }
                 }
@@ -221,27 +221,27 @@ public class InteractiveElementController : UIElement, UIEventListener
         return element;
     }
 
-    Vector3 GetProjection(Vector3 point, Vector3 direction, Vector3 plane, Vector3 normal)
+    Vector3 GetProjection(Vector3 point, Vector3 direction, Vector3 planePoint, Vector3 normal)
     {
-        Vector3 a = new Vector3(Mathf.Abs(normal.x), Mathf.Abs(normal.y), Mathf.Abs(normal.z));
+        Vector3 absNormal = new Vector3(Mathf.Abs(normal.x), Mathf.Abs(normal.y), Mathf.Abs(normal.z));
         // если нормаль близка к оси X
-        if (a.x > a.y && a.x > a.z)
+        if (absNormal.x > absNormal.y && absNormal.x > absNormal.z)
         {
-            float t = ((plane.x - point.x) * direction.y) / direction.x + point.y;
-            float t2 = ((plane.x - point.x) * direction.z) / direction.x + point.z;
-            return new Vector3(plane.x, t, t2);
+            return new Vector3(planePoint.x,
+                ((planePoint.x - point.x) * direction.y) / direction.x + point.y,
+                ((planePoint.x - point.x) * direction.z) / direction.x + point.z);
         }
         // если нормаль близка к оси Y
-        if (a.y > a.x && a.y > a.z)
+        if (absNormal.y > absNormal.x && absNormal.y > absNormal.z)
         {
-            float t3 = ((plane.y - point.y) * direction.x) / direction.y + point.x;
-            float t4 = ((plane.y - point.y) * direction.z) / direction.y + point.z;
-            return new Vector3(t3, plane.y, t4);
+            return new Vector3(((planePoint.y - point.y) * direction.x) / direction.y + point.x,
+                planePoint.y,
+                ((planePoint.y - point.y) * direction.z) / direction.y + point.z);
         }
 
-        float t5 = ((plane.z - point.z) * direction.x) / direction.z + point.x;
-        float t6 = ((plane.z - point.z) * direction.y) / direction.z + point.y;
-        return new Vector3(t5, t6, plane.z);
+        return new Vector3(((planePoint.z - point.z) * direction.x) / direction.z + point.x,
+            ((planePoint.z - point.z) * direction.y) / direction.z + point.y,
+            planePoint.z);
     }
 
     public bool SetEvent(UITouch touch)
@@ -312,27 +312,27 @@ public class InteractiveElementController : UIElement, UIEventListener
                     //Режим зума
                     if (elementTouch.type == ElementTouch.Type.Zoom)
                     {
-                        Vector2 a = elementTouch.updatedScreenPosition;
+                        Vector2 previousSpan = elementTouch.updatedScreenPosition;
 
                         for (int k = 0; k < this.touches.Length; k++)
                         {
                             if (this.touches[k].active && this.touches[k] != elementTouch)
                             {
-                                a -= this.touches[k].updatedScreenPosition;
+                                previousSpan -= this.touches[k].updatedScreenPosition;
                             }
                         }
                         elementTouch.updatedScreenPosition = touch.screenPosition;
-                        Vector2 b = elementTouch.updatedScreenPosition;
+                        Vector2 currentSpan = elementTouch.updatedScreenPosition;
 
                         for (int l = 0; l < this.touches.Length; l++)
                         {
                             if (this.touches[l].active && this.touches[l] != elementTouch)
                             {
-                                b -= this.touches[l].updatedScreenPosition;
+                                currentSpan -= this.touches[l].updatedScreenPosition;
                             }
                         }
 
-                        this.OnZoom(b.magnitude - a.magnitude);
+                        this.OnZoom(currentSpan.magnitude - previousSpan.magnitude);
                     }
                     else
                     {
@@ -348,8 +348,8 @@ public class InteractiveElementController : UIElement, UIEventListener
                                 }
                                 else
                                 {
-                                    Vector2 e = elementTouch.startScreenPosition - touch.screenPosition;
-                                    if (e.magnitude > this.maxTapDelta)
+                                    Vector2 delta = elementTouch.startScreenPosition - touch.screenPosition;
+                                    if (delta.magnitude > this.maxTapDelta)
                                     {
                                         this.OnElementSelectionCancel(elementTouch.element);
                                         elementTouch.element = null;
@@ -383,29 +383,29 @@ public class InteractiveElementController : UIElement, UIEventListener
                         {
                             if (elementTouch.element != null)
                             {
-                                InteractiveElement element2 = this.GetElementAtPoint(hit.point, hit.normal);
-                                if (elementTouch.element == element2)
+                                InteractiveElement elementUnderTouch = this.GetElementAtPoint(hit.point, hit.normal);
+                                if (elementTouch.element == elementUnderTouch)
                                 {
-                                    if (element2.movable || (elementTouch.startScreenPosition - touch.screenPosition).magnitude < this.maxTapDelta)
+                                    if (elementUnderTouch.movable || (elementTouch.startScreenPosition - touch.screenPosition).magnitude < this.maxTapDelta)
                                     {
                                         if (elementTouch.tapCount > 1)
                                         {
-                                            OnElementDoubleTap(element2);
+                                            OnElementDoubleTap(elementUnderTouch);
                                         }
                                         else
                                         {
-                                            OnElementTap(element2);
+                                            OnElementTap(elementUnderTouch);
                                         }
                                     }
                                     else
                                     {
-                                        OnElementSelectionCancel(element2);
+                                        OnElementSelectionCancel(elementUnderTouch);
                                         this.OnTouchEnded(hit.point);
                                     }
                                 }
-                                else if (element2 != null)
+                                else if (elementUnderTouch != null)
                                 {
-                                    this.OnElementAssist(elementTouch.element, element2);
+                                    this.OnElementAssist(elementTouch.element, elementUnderTouch);
                                 }
                                 else
                                 {

@@ -126,7 +126,7 @@ public class Map : MonoBehaviour
 
     public KeyPoint GetKeyPoint(Vector3 point, Target.Type type)
     {
-        float maxRange = float.PositiveInfinity;
+        float minSqrDistance = float.PositiveInfinity;
         KeyPoint nearestKeyPoint = null;
         for (int a = 0; a < keyPoints.Length; a++)
         {
@@ -134,10 +134,10 @@ public class Map : MonoBehaviour
             if (type == Target.Type.Air || keyPoint.type == Target.Type.Ground)
             {
                 var sqrMagnitude = (point - keyPoint.position).sqrMagnitude;
-                if (sqrMagnitude < maxRange)
+                if (sqrMagnitude < minSqrDistance)
                 {
                     nearestKeyPoint = keyPoint;
-                    maxRange = sqrMagnitude;
+                    minSqrDistance = sqrMagnitude;
                 }
             }
         }
@@ -168,7 +168,7 @@ public class Map : MonoBehaviour
 
     public MineralPoint GetMineralPoint(Faction faction, Vector3 point)
     {
-        float maxDistance = Mathf.Infinity;
+        float minDistance = Mathf.Infinity;
         MineralPoint mineralPoint = null;
 
         for (int a = 0; a < controlPoints.Length; a++)
@@ -177,9 +177,9 @@ public class Map : MonoBehaviour
             if (controlPoint.faction == faction && controlPoint.mineralPoint != null)
             {
                 var distance = GetNavMeshDistance(point, controlPoint.mineralPoint.position, LAND_MASK, MAX_MINERAL_RANGE);
-                if (distance < maxDistance)
+                if (distance < minDistance)
                 {
-                    maxDistance = distance;
+                    minDistance = distance;
                     mineralPoint = controlPoint.mineralPoint;
                 }
             }

@@ -7,7 +7,7 @@ using UnityEngine;
 public class Water : MonoBehaviour
 {
 	
-	private const string BLEND_RANGE = "_Blend";
+	private const string BLEND = "_Blend";
 	private const string WAVE_TEX_A = "_WaveTexA";
 	private const string WAVE_TEX_B = "_WaveTexB";
 	
@@ -31,7 +31,7 @@ public class Water : MonoBehaviour
 	private float timerA;
 	private float timerB;
 	
-	private float blend = 0;
+	private float blendPhase = 0;
 
 	void Start()
 	{
@@ -73,9 +73,9 @@ public class Water : MonoBehaviour
 		material.SetTextureOffset(WAVE_TEX_A, offsetA);
 		material.SetTextureOffset(WAVE_TEX_B, offsetB);
 		
-		blend += blendSpeed * deltaTime;
+		blendPhase += blendSpeed * deltaTime;
 		
 		// (sin + 1) / 2 maps the phase into 0..1, so sin = 0 gives 0.5, the middle of blendRange.
-		material.SetFloat(BLEND_RANGE, blendRange.Lerp((Mathf.Sin(blend) + 1) / 2));
+		material.SetFloat(BLEND, blendRange.Lerp((Mathf.Sin(blendPhase) + 1) / 2));
 	}
 }
