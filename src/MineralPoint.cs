@@ -50,7 +50,7 @@ public class MineralPoint : AObject
             var result = Mathf.Min(value, crystalsMinerals[id]);
             crystalsMinerals[id] -= result;
 
-            crystals[id].SetProgress((float)crystalsMinerals[id] / (float)maxMineralsPerCrystal);
+            crystals[id].SetProgress((float)crystalsMinerals[id] / maxMineralsPerCrystal);
 
             return result;
         }

@@ -90,12 +90,12 @@ public class Refinery : Structure
 	Vector3 GetRefineryPoint ()
     {
 		Vector3 location = mineralPoint != null ? position + (mineralPoint.position - position).normalized : position;
-		return Map.GetNavMeshPoint (location, 48, 1);
+		return Map.GetNavMeshPoint (location, Map.LAND_MASK, 1);
     }
 
 	public Vector3 GetRefineryPoint (Vector3 location)
     {
-		Vector3 direction = position + (location - position).normalized;
-		return Map.GetNavMeshPoint (direction, 48, 1);
+		Vector3 point = position + (location - position).normalized;
+		return Map.GetNavMeshPoint (point, Map.LAND_MASK, 1);
 	}
 }

@@ -93,7 +93,7 @@ public class Structure : Target
 		SetState (forced ? State.Default : State.Construction);
 		construtionTimer = forced ? 0 : constructionTime;
 		view = viewPrefab.Instantiate (goTransform);
-		view.Init (this, faction.ally, faction.colorSchemeId, forced ? 1 : 0);
+		view.Init (this, faction.ally, faction.colorSchemeId, forced ? DEFAULT_STAGE : CONSTRUCTION_STAGE);
 		platform.SetStructure (this);
 		platform.SetMode (forced ? Platform.Mode.Default : Platform.Mode.Construction);
 
@@ -140,8 +140,7 @@ public class Structure : Target
 				if (repairCooldown > 0) {
 					repairCooldown -= Time.deltaTime;
 				} else if (heathRate < 1) {
-					float value = repairSpeed * Time.deltaTime / health;
-					repairingBalance += value * price;
+					repairingBalance += repairSpeed * Time.deltaTime / health * price;
 					int volume = (int)repairingBalance;
 					if (volume > 0) {
 						if (faction.Payment (volume)) {

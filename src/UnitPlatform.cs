@@ -24,8 +24,7 @@ public class UnitPlatform : UnitComponent {
 		unit.center = center;
 		unit.type = type;
 
-		UnitWeapon weapon = unit.weapon;
-		weapon.parent = rootElement;
+		unit.weapon.parent = rootElement;
 
 		unit.armor = ARMOR_PER_UPGRADE * faction.upgradesController.armorsUpgrade.level;
 		faction.upgradesController.onArmorUpgraded += OnArmorUpgraded;

@@ -94,8 +94,7 @@ public class UnitRenderer : MonoBehaviour {
 
 
     private int GetWeaponIndex(int platformIndex, int weaponIndex) {
-        var map = weaponsMap[platformIndex];
-        return map.weaponIndexes[weaponIndex];
+        return weaponsMap[platformIndex].weaponIndexes[weaponIndex];
     }
 
     void OnDrawGizmosSelected() {
