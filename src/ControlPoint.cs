@@ -311,7 +311,7 @@ public class ControlPoint : AObject, FogDispeller
     /// </summary>
     Faction FindResistance(Faction target)
     {
-        Faction faction = null;
+        Faction strongestEnemy = null;
 
         //get all factions that my enemies
 
@@ -333,12 +333,12 @@ public class ControlPoint : AObject, FogDispeller
                 if (counts[n] > highestCount)
                 {
                     highestCount = counts[n];
-                    faction = enemies[n];
+                    strongestEnemy = enemies[n];
                 }
             }
         }
 
-        return faction;
+        return strongestEnemy;
     }
 
     /// <summary>
@@ -348,7 +348,7 @@ public class ControlPoint : AObject, FogDispeller
     /// </summary>
     Faction FindChallenger(Faction target = null)
     {
-        Faction faction = null;
+        Faction strongest = null;
 
         //get all factions that are enemies with the target faction, if there is no target get all factions
 
@@ -370,12 +370,12 @@ public class ControlPoint : AObject, FogDispeller
                 if(counts[n] > highestCount)
                 {
                     highestCount = counts[n];
-                    faction = enemies[n];
+                    strongest = enemies[n];
                 }
             }
         }
 
-        return faction;
+        return strongest;
     }
 
     public int GetTargetCounts(Faction target)
@@ -479,7 +479,7 @@ public class ControlPoint : AObject, FogDispeller
         // The search starts at 0, so a free platform lying exactly on point is never returned.
         // Returns null when no platform is free.
         float maxDistance = 0f;
-        Platform cachedPlatform = null;
+        Platform furthestPlatform = null;
 
         //find the platform that is furthest from the point
 
@@ -494,12 +494,12 @@ public class ControlPoint : AObject, FogDispeller
                 if (distance > maxDistance)
                 {
                     maxDistance = distance;
-                    cachedPlatform = platform;
+                    furthestPlatform = platform;
                 }
             }
         }
 
-        return cachedPlatform;
+        return furthestPlatform;
     }
 
     /// <summary>
@@ -509,7 +509,7 @@ public class ControlPoint : AObject, FogDispeller
     public Platform GetClosestFreePlatform(Vector3 point)
     {
         float minDistance = Mathf.Infinity;
-        Platform cachedPlatform = null;
+        Platform closestPlatform = null;
 
         for (int n = 0; n < platforms.Length; n++)
         {
@@ -523,12 +523,12 @@ public class ControlPoint : AObject, FogDispeller
                 if (distance < minDistance)
                 {
                     minDistance = distance;
-                    cachedPlatform = platform;
+                    closestPlatform = platform;
                 }
             }
         }
 
-        return cachedPlatform;
+        return closestPlatform;
     }
 
     /// <summary>

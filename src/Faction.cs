@@ -265,7 +265,7 @@ public class Faction : MonoBehaviour
 	{
 		// Counts down once for each requirement met by a ready structure. An empty list returns
 		// true.
-		var check = requiredStructrures.Count;
+		var unmetCount = requiredStructrures.Count;
 		
 		for (int i = 0; i < requiredStructrures.Count; i++)
 		{
@@ -279,7 +279,7 @@ public class Faction : MonoBehaviour
 
 					if (structureElement != null && structureElement.ready)
 					{
-						check--;
+						unmetCount--;
 
 						break;
 					}
@@ -287,7 +287,7 @@ public class Faction : MonoBehaviour
 			}
 		}
 
-		return check == 0;
+		return unmetCount == 0;
 	}
 
 	/// <summary>

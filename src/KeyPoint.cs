@@ -38,12 +38,12 @@ public class KeyPoint : AObject
         {
             get
             {
-                string l = string.Format("L : {0}; A : {1}; P :", Mathf.RoundToInt(length), type);
+                string text = string.Format("L : {0}; A : {1}; P :", Mathf.RoundToInt(length), type);
 
                 for (int n = 0; n < points.Count; n++)
-                    l += string.Format(" {0}", points[n].name);
+                    text += string.Format(" {0}", points[n].name);
 
-                return l;
+                return text;
             }
         }
 
@@ -200,14 +200,14 @@ public class KeyPoint : AObject
             {
                 KeyPath keyPath = new KeyPath();
 
-                KeyPoint temp = current;
+                KeyPoint point = current;
 
                 // Walks cameFrom back to the start, whose entry is null. AddPoint prepends, so the
                 // finished path runs start-first.
-                while (temp != null)
+                while (point != null)
                 {
-                    keyPath.AddPoint(temp);
-                    temp = cameFrom[temp];
+                    keyPath.AddPoint(point);
+                    point = cameFrom[point];
                 }
 
                 return keyPath;

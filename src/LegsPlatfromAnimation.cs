@@ -142,10 +142,10 @@ public class LegsPlatfromAnimation : UnitComponentAnimation {
     }
 
     void SetLegsAnimation(float progress) {
-        float animationProgress = animationCurve.Evaluate(progress);
-        float animationRegress = animationCurve.Evaluate(1 - progress);
-        leftLegTransform.localRotation = Quaternion.Lerp(legAnimationRotationA, legAnimationRotationB, animationProgress);
-        rightLegTransform.localRotation = Quaternion.Lerp(legAnimationRotationA, legAnimationRotationB, animationRegress);
+        float leftLegBlend = animationCurve.Evaluate(progress);
+        float rightLegBlend = animationCurve.Evaluate(1 - progress);
+        leftLegTransform.localRotation = Quaternion.Lerp(legAnimationRotationA, legAnimationRotationB, leftLegBlend);
+        rightLegTransform.localRotation = Quaternion.Lerp(legAnimationRotationA, legAnimationRotationB, rightLegBlend);
         shadowTransform.localRotation = Quaternion.Lerp(
             shadowAnimationRotationA,
             shadowAnimationRotationB,

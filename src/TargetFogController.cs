@@ -65,7 +65,7 @@ public class TargetFogController : AObject, FogDispeller {
         }
     }
 
-    void OnTargetDestroyed(Target obj) {
+    void OnTargetDestroyed(Target destroyedTarget) {
         if (ally) {
             fogOfWar.RemoveDispeller(this);
         }

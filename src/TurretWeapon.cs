@@ -74,8 +74,8 @@ public class TurretWeapon : AObject {
 				for (int i = 0; i < count; i++)
 					hitController.Add(target, splitDamage, intervals[i], turret);
 			} else {
-				var timer = fireAnimation.Fire(target);
-				hitController.Add(target, damage, timer, turret);
+				var hitDelay = fireAnimation.Fire(target);
+				hitController.Add(target, damage, hitDelay, turret);
 			}
 
 		} else
@@ -112,8 +112,8 @@ public class TurretWeapon : AObject {
 				// This is the share of the remaining angle covered this frame. At 90 degrees per
 				// second, a 0.02 s frame and 30 degrees left it gives 0.06. Lerp clamps values
 				// above 1, so a small angle snaps.
-				var time = (rotateSpeed * deltaTime) / rotateAngle;
-				rootElement.rotation = Quaternion.Lerp(rootRotation, targetRotation, time);
+				var turnFraction = (rotateSpeed * deltaTime) / rotateAngle;
+				rootElement.rotation = Quaternion.Lerp(rootRotation, targetRotation, turnFraction);
 
 				// Firing is allowed once the turret faces within attackAngle degrees.
 				aimed = rotateAngle <= attackAngle;

@@ -175,21 +175,21 @@ public class UnitController : AObject {
     }
 
     private Target FindTarget() {
-        Target nearestTarget = target;
-        int priority = nearestTarget != null ? nearestTarget.attackPriority : -1;
+        Target bestTarget = target;
+        int priority = bestTarget != null ? bestTarget.attackPriority : -1;
         UnitWeapon weapon = unit.weapon;
         var targets = unit.faction.targets;
         for (int i = 0; i < targets.Count; ++i) {
-            var t = targets[i];
-            if (weapon.CheckTarget(t)) {
-                if (Utils.IsRangeLow(t.position, unit.position, weapon.range)) {
-                    if (t.attackPriority > priority) {
-                        priority = t.attackPriority;
-                        nearestTarget = t;
+            var candidate = targets[i];
+            if (weapon.CheckTarget(candidate)) {
+                if (Utils.IsRangeLow(candidate.position, unit.position, weapon.range)) {
+                    if (candidate.attackPriority > priority) {
+                        priority = candidate.attackPriority;
+                        bestTarget = candidate;
                     }
                 }
             }
         }
-        return nearestTarget;
+        return bestTarget;
     }
 }

@@ -106,13 +106,13 @@ public class UnitWeapon : UnitComponent {
             direction.y = 0f;
             var lookRotation = Quaternion.LookRotation(direction, rootElement.up);
             var angle = Quaternion.Angle(rootElement.rotation, lookRotation);
-            var deltaAngle = rotateSpeed * deltaTime / angle;
-            rootElement.rotation = Quaternion.Lerp(rootElement.rotation, lookRotation, deltaAngle);
+            var turnFraction = rotateSpeed * deltaTime / angle;
+            rootElement.rotation = Quaternion.Lerp(rootElement.rotation, lookRotation, turnFraction);
             aimed = angle <= attackAngle;
         } else if (rootElement.localRotation != Quaternion.identity) {
             var angle = Quaternion.Angle(rootElement.localRotation, Quaternion.identity);
-            var deltaAngle = rotateSpeed * deltaTime / angle;
-            rootElement.localRotation = Quaternion.Lerp(rootElement.localRotation, Quaternion.identity, deltaAngle);
+            var turnFraction = rotateSpeed * deltaTime / angle;
+            rootElement.localRotation = Quaternion.Lerp(rootElement.localRotation, Quaternion.identity, turnFraction);
             aimed = false;
         }
     }
