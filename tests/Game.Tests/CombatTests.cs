@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J10 unit commands and combat, J11 turrets. The fights are staged in the empty north of the map,
+/// Unit commands and combat, and turrets. The fights are staged in the empty north of the map,
 /// away from the demo's own units and turrets.
 /// </summary>
 public class CombatTests

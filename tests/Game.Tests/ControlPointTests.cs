@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J14 control points: challenge, power and hand-over. ControlPoint B (22, 14) is the enemy's.
+/// Control points: challenge, power and hand-over. ControlPoint B (22, 14) is the enemy's.
 /// </summary>
 public class ControlPointTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J19: particles, fire animations and pooled explosion effects in the demo scene.
+/// Particles, fire animations and pooled explosion effects in the demo scene.
 /// </summary>
 public class EffectsTests
 {
@@ -105,9 +105,8 @@ public class EffectsTests
         Assert.Equal("UnitExplosion0", unitExplosion.schemesRenderers[0].sharedMaterial.name);
 
         // The refinery under construction explodes small, the finished turret big.
-        var platforms = Demo.map.controlPoints[0].platforms;
-        platforms[0].structure.Explose();
-        platforms[3].structure.Explose();
+        PlayerBase.Platform(PlayerBase.REFINERY).structure.Explose();
+        PlayerBase.Platform(PlayerBase.TURRET).structure.Explose();
         Assert.Equal(new[] { "StructureExplosionSmall0", "StructureExplosionBig0" }, Object.FindObjectsOfType<StructureExplosionEffect>().Select(e => e.schemesRenderers[0].sharedMaterial.name));
 
         Demo.player.constructor.ConstructHarvester(new Vector3(12, 0, 6), Quaternion.identity).Explose();

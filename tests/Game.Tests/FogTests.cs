@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J15 fog of war. The factions are not at war here, so nothing fights.
+/// Fog of war. The factions are not at war here, so nothing fights.
 /// </summary>
 public class FogTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J16: touches queued on Input reach the listeners through UIController in the next frame.
+/// Touches queued on Input reach the listeners through UIController in the next frame.
 /// </summary>
 public class InputTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J12 movement: the agent's speed, arriving and holding, and a jump across an off-mesh link.
+/// Movement: the agent's speed, arriving and holding, and a jump across an off-mesh link.
 /// </summary>
 public class MovementTests
 {

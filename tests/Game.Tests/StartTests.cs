@@ -51,9 +51,9 @@ public class StartTests
         Assert.False(unitRenderer.platforms[0].rootElement.activeSelf);
 
         // The game camera looks at the screen location.
-        var camera = Camera.main.transform;
+        var cameraTransform = Camera.main.transform;
         RaycastHit hit;
-        Assert.True(Physics.Raycast(new Ray(camera.position, camera.forward), out hit, 1000));
+        Assert.True(Physics.Raycast(new Ray(cameraTransform.position, cameraTransform.forward), out hit, 1000));
         Assert.True(Vector3.Distance(scenario.screenLocation.position, hit.point) < 0.01f);
 
         var units = player.elements.OfType<Unit>().ToList();

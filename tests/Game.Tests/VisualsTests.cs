@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J18: meshes, models and colours the game generates in the demo scene.
+/// Meshes, models and colours the game generates in the demo scene.
 /// </summary>
 public class VisualsTests
 {
@@ -58,7 +58,7 @@ public class VisualsTests
     public void ConstructionShowsStagesInFactionColourWithLaserRaysOnTheStructure()
     {
         Demo.Start();
-        var platform = Demo.map.controlPoints[0].platforms[0];
+        var platform = PlayerBase.Platform(PlayerBase.REFINERY);
         var animation = platform.constructionAnimation;
         var view = platform.structure.GetComponentInChildren<StructureView>();
         var laser = animation.laser;

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J17: the UI widgets, run while the demo has stopped game time. Widgets the scene does not hold
+/// The UI widgets, run while the demo has stopped game time. Widgets the scene does not hold
 /// are built under its UI.
 /// </summary>
 public class WidgetTests
