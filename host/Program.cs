@@ -21,7 +21,7 @@ public static class Program
         DemoScene.StartBoot();
         FrameLoop.Run(seconds);
 
-        Print(string.Format("Demo after {0} s of game time ({1} frames), timeScale {2}, debugMode {3}", F(Time.time), Time.frameCount, F(Time.timeScale), Game.debugMode));
+        Print(string.Format("Demo after {0} s of game time ({1} frames), timeScale {2}, debugMode {3}", Format(Time.time), Time.frameCount, Format(Time.timeScale), Game.debugMode));
         PrintHUD();
 
         var map = Map.Find();
@@ -39,7 +39,7 @@ public static class Program
         for (int n = 0; n < map.controlPoints.Length; n++)
         {
             var point = map.controlPoints[n];
-            Print(string.Format("Control point {0}: owner {1}, power {2}, challenger {3}, structures {4}/{5}", point.name, Name(point.faction), F(point.power), Name(point.challenger), point.GetStructuresCount(), point.platforms.Length));
+            Print(string.Format("Control point {0}: owner {1}, power {2}, challenger {3}, structures {4}/{5}", point.name, Name(point.faction), Format(point.power), Name(point.challenger), point.GetStructuresCount(), point.platforms.Length));
         }
 
         for (int n = 0; n < factions.Count; n++)
@@ -70,7 +70,7 @@ public static class Program
         Print(string.Format("HUD orders: [{0}]", string.Join(", ", orders)));
         Print(string.Format("HUD selection: {0} units, icon {1} + {2} into {3} ({4} renders)", view.countLabel.text,
             ActiveModel(unitRenderer.platforms), ActiveModel(unitRenderer.weapons), Name(unitRenderer.renderCamera.targetTexture), unitRenderer.renderCamera.renderCount));
-        Print(string.Format("Camera at {0}", V(Camera.main.transform.position)));
+        Print(string.Format("Camera at {0}", Format(Camera.main.transform.position)));
     }
 
     static void PrintFaction(Faction faction)
@@ -86,7 +86,7 @@ public static class Program
         for (int n = 0; n < orders.Count; n++)
         {
             Print(string.Format("  order {0}-{1} ({2}): progress {3}, supply {4}, factory {5}{6}", orders[n].platformIndex, orders[n].weaponIndex, orders[n].type,
-                F(orders[n].progress), orders[n].supply, Name(orders[n].factory), orders[n].disabled ? ", disabled" : ""));
+                Format(orders[n].progress), orders[n].supply, Name(orders[n].factory), orders[n].disabled ? ", disabled" : ""));
         }
 
         for (int n = 0; n < faction.elements.Count; n++)
@@ -98,18 +98,18 @@ public static class Program
 
             if (unit != null)
             {
-                Print(string.Format("  unit {0} {1}+{2} at {3}: health {4}/{5}, {6}{7}, movement {8}, {9}", unit.id, unit.platform.title, unit.weapon.title, V(unit.position),
-                    F(unit.hitPoints), F(unit.health), unit.controller.state, unit.controller.target != null ? " " + unit.controller.target.name : "", unit.movement.state, Sight(unit)));
+                Print(string.Format("  unit {0} {1}+{2} at {3}: health {4}/{5}, {6}{7}, movement {8}, {9}", unit.id, unit.platform.title, unit.weapon.title, Format(unit.position),
+                    Format(unit.hitPoints), Format(unit.health), unit.controller.state, unit.controller.target != null ? " " + unit.controller.target.name : "", unit.movement.state, Sight(unit)));
             }
             else if (structure != null)
             {
                 Print(string.Format("  structure {0} {1} on {2}: {3}, progress {4}, health {5}/{6}, {7}", structure.id, structure.title, Name(structure.platform),
-                    structure.state, F(structure.construtionProgress), F(structure.hitPoints), F(structure.health), Sight(structure)));
+                    structure.state, Format(structure.construtionProgress), Format(structure.hitPoints), Format(structure.health), Sight(structure)));
             }
             else if (harvester != null)
             {
-                Print(string.Format("  harvester {0} at {1}: {2}, progress {3}, load {4}, health {5}/{6}, {7}", harvester.id, V(harvester.position), harvester.state,
-                    F(harvester.progress), harvester.resources, F(harvester.hitPoints), F(harvester.health), Sight(harvester)));
+                Print(string.Format("  harvester {0} at {1}: {2}, progress {3}, load {4}, health {5}/{6}, {7}", harvester.id, Format(harvester.position), harvester.state,
+                    Format(harvester.progress), harvester.resources, Format(harvester.hitPoints), Format(harvester.health), Sight(harvester)));
             }
         }
     }
@@ -149,14 +149,14 @@ public static class Program
         return value != null ? value.name : "none";
     }
 
-    static string F(float value)
+    static string Format(float value)
     {
         return value.ToString("0.##", CultureInfo.InvariantCulture);
     }
 
-    static string V(Vector3 value)
+    static string Format(Vector3 value)
     {
-        return "(" + F(value.x) + ", " + F(value.y) + ", " + F(value.z) + ")";
+        return "(" + Format(value.x) + ", " + Format(value.y) + ", " + Format(value.z) + ")";
     }
 
     static void Print(string line)

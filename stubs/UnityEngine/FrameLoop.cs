@@ -35,15 +35,15 @@ namespace UnityEngine
             Time.timeD += 0.02 * Time.timeScale;
             Input.BeginFrame();
 
-            var list = Registry.behaviours.ToArray();
-            foreach (var mb in list)
+            var behaviours = Registry.behaviours.ToArray();
+            foreach (var mb in behaviours)
                 if (!mb.started && Live(mb)) { mb.started = true; Messages.Send(mb, Messages.Start); }
             if (Time.timeScale != 0f)
-                foreach (var mb in list) if (mb.started && Live(mb)) Messages.Send(mb, Messages.FixedUpdate);
+                foreach (var mb in behaviours) if (mb.started && Live(mb)) Messages.Send(mb, Messages.FixedUpdate);
             foreach (var agent in Registry.agents.ToArray()) if (agent.isActiveAndEnabled) agent.Move(Time.deltaTime);
-            foreach (var mb in list) if (mb.started && Live(mb)) Messages.Send(mb, Messages.Update);
+            foreach (var mb in behaviours) if (mb.started && Live(mb)) Messages.Send(mb, Messages.Update);
             RunInvokes();
-            foreach (var mb in list) if (mb.started && Live(mb)) Messages.Send(mb, Messages.LateUpdate);
+            foreach (var mb in behaviours) if (mb.started && Live(mb)) Messages.Send(mb, Messages.LateUpdate);
 
             Registry.Prune();
             Input.EndFrame();

@@ -290,14 +290,13 @@ namespace UnityEngine
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             Vector3 r = q * Vector3.right * s.x, u = q * Vector3.up * s.y, f = q * Vector3.forward * s.z;
-            var m = new Matrix4x4
+            return new Matrix4x4
             {
                 m00 = r.x, m10 = r.y, m20 = r.z,
                 m01 = u.x, m11 = u.y, m21 = u.z,
                 m02 = f.x, m12 = f.y, m22 = f.z,
                 m03 = pos.x, m13 = pos.y, m23 = pos.z, m33 = 1f
             };
-            return m;
         }
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)

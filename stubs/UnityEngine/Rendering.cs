@@ -128,8 +128,7 @@ namespace UnityEngine
 
         internal override Object CloneAsset()
         {
-            var m = new Mesh { v = v, n = n, uv0 = uv0, col = col, tri = tri, bounds = bounds };
-            return m;
+            return new Mesh { v = v, n = n, uv0 = uv0, col = col, tri = tri, bounds = bounds };
         }
 
         public Vector3[] vertices { get => (Vector3[])v.Clone(); set => v = (Vector3[])(value ?? new Vector3[0]).Clone(); }
